@@ -1,0 +1,7 @@
+namespace Carbon.Audio.Unity
+{
+    public class AudioEventProperties
+    {
+        public readonly WwiseShortID CategoryID;
+    }
+}

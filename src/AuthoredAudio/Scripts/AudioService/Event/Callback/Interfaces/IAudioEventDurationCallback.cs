@@ -1,0 +1,7 @@
+namespace Carbon.Audio.Unity
+{
+    public interface IAudioEventDurationCallback
+    {
+        void OnEventDuration(WwiseShortID playingID, float duration);
+    }
+}

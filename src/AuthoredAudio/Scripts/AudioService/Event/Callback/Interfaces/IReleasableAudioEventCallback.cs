@@ -1,0 +1,7 @@
+namespace Carbon.Audio.Unity
+{
+    public interface IReleasableAudioEventCallback
+    {
+        void OnEventReleased();
+    }
+}

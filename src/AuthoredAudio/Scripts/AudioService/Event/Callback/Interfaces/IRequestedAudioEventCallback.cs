@@ -1,0 +1,9 @@
+namespace Carbon.Audio.Unity
+{
+    public interface IRequestedAudioEventCallback : IReleasableAudioEventCallback
+    {
+        void OnEventRequested(WwiseShortID eventID);
+
+        void OnEventDenied();
+    }
+}

@@ -1,0 +1,8 @@
+namespace Carbon.Audio.Unity.StimulusResponse
+{
+    public enum ComparisonType
+    {
+        EqualTo,
+        NotEqualTo
+    }
+}

@@ -1,0 +1,10 @@
+namespace Carbon.Audio.Unity.StimulusResponse
+{
+    public enum ContextSlot
+    {
+        Sender,
+        Subject,
+        Speaker,
+        Global
+    }
+}

@@ -1,0 +1,7 @@
+namespace Carbon.Audio.Unity.StimulusResponse
+{
+    public interface ICondition
+    {
+        bool IsTrueFor(Stimulus stimulus);
+    }
+}
