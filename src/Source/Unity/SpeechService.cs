@@ -45,6 +45,13 @@ public class SpeechService
     public override string ToString() {
       return "Line: " + Line.FileID + " Event: " + Properties.EventID;
     }
+
+    public bool IsLine {
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    get {
+      return Line.FileID != WwiseShortID.None;
+    }
+  }
   }
 
   //Probability scalar (0 - 100)
@@ -120,6 +127,7 @@ public class SpeechService
 
   [MethodImpl(MethodImplOptions.NoInlining)]
   public void LoadKeyValues() {
+    mKeyValuesFilename = mAudioServiceSettings.KeyValuesDBFilename;
     KeyValues.Database.LoadFromReader(mKeyValuesFilename, mKeyValuesReader);
   }
 
@@ -176,11 +184,11 @@ public class SpeechService
                                                                                 SpeechEventProperties properties,
                                                                                 bool isNextLineInSequenceCont) {
     if (this.mSpeechEventTracker.ObjectLastPlayedTime.TryGetValue(speechObject.Key, out var elapsed)) {
-      if (isNextLineInSequenceCont == false && elapsed + properties.Cooldown > mAudioService.CurrentTimeStamp) {
+      if (isNextLineInSequenceCont == false && elapsed + properties.Cooldown * 1000f > mAudioService.CurrentTimeStamp) {
         return SpeechService.SpeechRequestResult.DeniedInCooldown;
       }
 
-      if (elapsed + properties.MinCooldown <= mAudioService.CurrentTimeStamp) {
+      if (elapsed + properties.MinCooldown * 1000f <= mAudioService.CurrentTimeStamp) {
         // We had a last played time and that time was sufficiently long ago.
         return SpeechService.SpeechRequestResult.Success;
       }
@@ -292,6 +300,7 @@ public class SpeechService
                                            fileTags,
                                            speechObject,
                                            out var resolvedRequest);
+    if (result == SpeechService.SpeechRequestResult.Success) CanPlayOrQueueSpeech(speechObject, resolvedRequest.Properties, out result, speechObject.CurrentLineSet);
     if (result == SpeechService.SpeechRequestResult.Success) {
       QueuedSpeechRequest playingRequest;
       if (mSpeechEventTracker.PlayingObjects.TryGetValue(speechObject.Key, out playingRequest) &&
@@ -336,6 +345,7 @@ public class SpeechService
                                            fileID,
                                            speechObject,
                                            out var resolvedRequest);
+    if (result == SpeechService.SpeechRequestResult.Success) CanPlayOrQueueSpeech(speechObject, resolvedRequest.Properties, out result, speechObject.CurrentLineSet);
 
     if (result == SpeechService.SpeechRequestResult.Success) {
       QueuedSpeechRequest playingRequest;
@@ -389,7 +399,7 @@ public class SpeechService
   [MethodImpl(MethodImplOptions.NoInlining)]
   public bool TryGetSpeechLineFromPlayingID(WwiseShortID playingID,
                                             out SpeechLine speechLine) {
-    return QueuedSpeechRequest.TryGetSpeechLine(playingID, out speechLine);
+    return mSpeechEventTracker.TryGetSpeechLineFromPlayingID(playingID, out speechLine);
   }
 
   [MethodImpl(MethodImplOptions.NoInlining)]
@@ -421,16 +431,18 @@ public class SpeechService
     for (int i = 0; i < mQueuedRequests.Count;) {
       var request = mQueuedRequests[i];
 
-      if (request.CurrentSampleTime < time) {
+      if (request.CurrentSampleTime < time || request.StopFromNextUpdate) {
         mQueuedRequests.RemoveAt(i);
+        AbandonQueuedSpeechRequest(request);
         continue;
       }
 
       ++i;
 
-      if (request.TimeToStartSampleTime > request.CurrentSampleTime + AudioConstants.kSpeechRequestShiftBeforeSeconds) break;
+      if (request.TimeToStartSampleTime > request.CurrentSampleTime + AudioConstants.kSpeechRequestShiftBeforeSeconds * 1000f) break;
 
 
+      mQueuedRequests.RemoveAt(--i);
       PlayQueuedSpeechRequest(request);
 
       if (request.PlayFlags == PlayFlags.Interrupt) {
@@ -492,6 +504,10 @@ public class SpeechService
       
       request.StopFromNextUpdate = true;
     }
+
+    if (mSpeechEventTracker.PlayingObjects.TryGetValue(key, out var playingRequest)) {
+      mAudioService.StopPlayingID(speechObject.CurrentlyPlayingPlaybackID, playingRequest.AudioObject);
+    }
   }
 
   [MethodImpl(MethodImplOptions.NoInlining)]
@@ -499,9 +515,12 @@ public class SpeechService
       mAudioService.StopSystemCallbacks(queuedRequest.SpeechObject.Key);
       mSpeechEventTracker.PlayingObjects[queuedRequest.SpeechObject.Key] = queuedRequest;
  
-      mAudioService.PostEvent(queuedRequest.Line.SelectedAudioEvent,
-                             queuedRequest.SpeechObject,
-                             queuedRequest.Callback);
+      var callbacks = new Collection< IAudioEventCallback >(2) { QueuedSpeechRequestCallback.Reserve(mSpeechEventTracker, queuedRequest) };
+      if (queuedRequest.Callback != null) callbacks.Add(queuedRequest.Callback);
+      mAudioService.PostExternalSourceEvent(queuedRequest.Properties.PlaybackEvent,
+                             queuedRequest.Line.FileID,
+                             queuedRequest.AudioObject,
+                             callbacks);
 
 
       mSpeechEventTracker.ObjectLastPlayedTime[queuedRequest.SpeechObject.Key] = mAudioService.CurrentTimeStamp;
@@ -519,7 +538,7 @@ public class SpeechService
   [MethodImpl(MethodImplOptions.NoInlining)]
   private void AbandonQueuedSpeechRequest(QueuedSpeechRequest request) {
     AbandonCallback(request.Callback);
-    UnityEngine.Object.Destroy(request);
+    request.ReturnToPool();
   }
 
   [MethodImpl(MethodImplOptions.NoInlining)]
@@ -604,6 +623,13 @@ public class SpeechService
     // danger of churning residently allocated memory which is very bad for unity.
     mSpeechEventTracker =
       new SpeechEventTracker(kExpectedMaxCallbacks * 25);
+
+    KeyValues = new AudioDatabaseKeyValues();
+    PropertiesDB = new AudioDatabase< SpeechEventProperties >();
+    LineSetDB = new AudioDatabase< SpeechLineSet >();
+    LoadKeyValues();
+    LoadEventPropertiesDB();
+    LoadLineSetsDB();
   }
 
   [MethodImpl(MethodImplOptions.NoInlining)]

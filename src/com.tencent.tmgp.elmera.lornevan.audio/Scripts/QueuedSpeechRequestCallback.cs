@@ -32,6 +32,7 @@ namespace Carbon.Audio.Unity {
 
         public void OnEventDenied() {
             mQueuedSpeechRequest.SpeechObject.CurrentlyPlayingPriority = 0;
+            ReturnRequest();
             ReturnToPool();
         }
 
@@ -48,6 +49,7 @@ namespace Carbon.Audio.Unity {
             if ( mQueuedSpeechRequest.IsQueueable ) {
                 mSpeechEventTracker.OnEventEnded( mPlayingID );
             }
+            ReturnRequest();
             ReturnToPool();
         }
 
@@ -59,7 +61,17 @@ namespace Carbon.Audio.Unity {
             if ( mQueuedSpeechRequest.IsQueueable ) {
                 mSpeechEventTracker.OnEventReleased( mPlayingID );
             }
+            ReturnRequest();
             ReturnToPool();
+        }
+
+        // the line is over: the speaker no longer plays it, and the request goes back to its pool
+        private void ReturnRequest() {
+            ulong key = mQueuedSpeechRequest.SpeechObject.Key;
+            if ( mSpeechEventTracker.PlayingObjects.TryGetValue( key, out QueuedSpeechRequest playing ) && playing == mQueuedSpeechRequest ) {
+                mSpeechEventTracker.PlayingObjects.Remove( key );
+            }
+            mQueuedSpeechRequest.ReturnToPool();
         }
     }
 }

@@ -11,6 +11,9 @@ namespace Carbon.Audio.Unity {
         public float QueueLifetime { get; private set; }
         public int BlockedByGlobalPriority { get; private set; }
         public WwiseShortID PlaybackEvent { get; private set; }
+        public float MinCooldown { get; private set; }
+        public AudioTagCollection Tags { get; private set; }
+        public WwiseShortID EventID => ID;
 
         public const int kDefaultPriority		= 0;
         public const int kDefaultProbability	= 0;

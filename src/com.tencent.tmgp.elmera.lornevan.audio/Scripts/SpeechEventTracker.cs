@@ -17,6 +17,14 @@ namespace Carbon.Audio.Unity {
         private readonly Dictionary< WwiseShortID, WwiseShortID >			mPlayingIDToPropertiesID		= new Dictionary< WwiseShortID, WwiseShortID >( kExpectedMaxSpeechEvents );
         private readonly Dictionary< WwiseShortID, SpeechLine >				mPlayingIDToSpeechLine			= new Dictionary< WwiseShortID, SpeechLine >( kExpectedMaxSpeechEvents );
         private int mHighestActivePriority;
+        public readonly Dictionary< ulong, QueuedSpeechRequest >			PlayingObjects;
+        public readonly Dictionary< ulong, long >							ObjectLastPlayedTime;
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public SpeechEventTracker( int capacity ) {
+            PlayingObjects			= new Dictionary< ulong, QueuedSpeechRequest >( capacity );
+            ObjectLastPlayedTime	= new Dictionary< ulong, long >( capacity );
+        }
 
         public int HighestActivePriority {
             [MethodImpl(MethodImplOptions.NoInlining)]

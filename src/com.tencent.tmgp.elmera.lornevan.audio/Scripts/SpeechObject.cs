@@ -20,6 +20,19 @@ namespace Carbon.Audio.Unity {
         public readonly Dictionary< WwiseShortID, SpeechLineSetPlaybackState > LineSetPlaybackStates;
         public readonly AudioTagCollection AudioTagOverrides;
 
+        // the speaker's audio-object ID, set by the game
+        public ulong Key { [MethodImpl(MethodImplOptions.NoInlining)] get; [MethodImpl(MethodImplOptions.NoInlining)] set; }
+
+        // the line set the speaker's last line was taken from
+        public SpeechLineSet CurrentLineSet { [MethodImpl(MethodImplOptions.NoInlining)] get; [MethodImpl(MethodImplOptions.NoInlining)] set; }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public SpeechObject() {
+            TimesSinceLastRequest = new Dictionary< WwiseShortID, long >( kInitialNumberOfEvents );
+            LineSetPlaybackStates = new Dictionary< WwiseShortID, SpeechLineSetPlaybackState >( kInitialNumberOfLineSets );
+            AudioTagOverrides = new AudioTagCollection( kInitialTagCollectionSize );
+        }
+
         public int CurrentlyPlayingPriority {
             [MethodImpl(MethodImplOptions.NoInlining)]
             get {
@@ -72,6 +85,18 @@ namespace Carbon.Audio.Unity {
             CurrentlyPlayingPriority = 0;
             CurrentlyPlayingPlaybackID = 0;
             PendingPriority = 0;
+            Key = 0;
+            CurrentLineSet = null;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void SetOverrideOrUpdateAudioTag( AudioTag tag ) {
+            AudioTagOverrides.Push( tag.Key, tag.Value );
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void ClearOverrideAudioTag( WwiseShortID key ) {
+            AudioTagOverrides.Remove( key );
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

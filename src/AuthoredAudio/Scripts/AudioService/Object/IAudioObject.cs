@@ -36,5 +36,13 @@ namespace Carbon.Audio.Unity
         float FindMaxDuration();
 
         bool TryFindEvent(WwiseShortID playingID, out AudioEvent audioEvent);
+
+        ulong ID { get; }
+
+        string Name { get; }
+
+        AudioObjectTransform Transform { get; }
+
+        bool IsSpeechViewPending { get; }
     }
 }

@@ -112,5 +112,17 @@ namespace Carbon.Audio.Unity
         void Shutdown();
 
         void ConnectToAuthoringTool();
+
+        /// <summary>
+        /// Milliseconds of game time, the clock speech requests are queued and cooled down by.
+        /// </summary>
+        long CurrentTimeStamp { get; }
+
+        /// <summary>
+        /// Stops the speech view updates of the speaker with that key.
+        /// </summary>
+        void StopSystemCallbacks(ulong key);
+
+        void StartSpeechVizUpdates(SpeechObject speechObject, SpeechLine speechLine, AudioTagCollection tags);
     }
 }

@@ -30,6 +30,11 @@ namespace Carbon.Audio.Unity.StimulusResponse
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void ClearQueue()
         {
+            foreach (StimulusRequest stimulus in mStimuli)
+            {
+                stimulus.Release();
+            }
+
             mStimuli.Clear();
         }
 
@@ -77,6 +82,8 @@ namespace Carbon.Audio.Unity.StimulusResponse
                         response.OnFinished(stimulus, this);
                     }
                 }
+
+                stimulus.Release();
             }
         }
 

@@ -70,7 +70,7 @@ namespace Carbon.Audio.Unity
         private AudioDatabaseKeyValues mKeyValues;
         private string mAudioEventPropertiesFilename;
         private AudioEventCategoryTracker mCategoryTracker = new AudioEventCategoryTracker();
-        private AudioDatabase<AudioEventProperties> mAudioEventProperties;
+        private AudioDatabase<AudioEventProperties> mAudioEventProperties = new AudioDatabase<AudioEventProperties>();
         private ObjectPool<AudioObjectInternal> mAudioObjectInternalPool = new ObjectPool<AudioObjectInternal>();
         private Dictionary<ulong, AudioObjectInternal> mRegisteredAudioObjects = new Dictionary<ulong, AudioObjectInternal>();
         private Dictionary<ulong, AudioObjectInternal> mUnregisteringAudioObjects = new Dictionary<ulong, AudioObjectInternal>();
@@ -96,6 +96,8 @@ namespace Carbon.Audio.Unity
         public AudioService()
         {
             kFocusChangedDelegate = OnApplicationFocusChanged;
+            ksGameObjectAtOrigin = new GameObject("Audio Origin");
+            kEmptyGameObjectPrefab = new GameObject("Empty Audio Object");
         }
 
         #region Shared Properties
@@ -189,72 +191,117 @@ namespace Carbon.Audio.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void PostEvent(WwiseShortID eventID, IAudioObject audioObject)
         {
+            RequestEvent(eventID, WwiseShortID.None, audioObject, ToCallbacks((IAudioEventCallback)null));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void PostEvent(WwiseShortID eventID, IAudioObject audioObject, IAudioEventCallback callback)
         {
+            RequestEvent(eventID, WwiseShortID.None, audioObject, ToCallbacks(callback));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void PostEvent(WwiseShortID eventID, IAudioObject audioObject, Collection<IAudioEventCallback> callbacks)
         {
+            RequestEvent(eventID, WwiseShortID.None, audioObject, ToCallbacks(callbacks));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void PostExternalSourceEvent(WwiseShortID eventID, WwiseShortID fileID, IAudioObject audioObject)
         {
+            RequestEvent(eventID, fileID, audioObject, ToCallbacks((IAudioEventCallback)null));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void PostExternalSourceEvent(WwiseShortID eventID, WwiseShortID fileID, IAudioObject audioObject, IAudioEventCallback callback)
         {
+            RequestEvent(eventID, fileID, audioObject, ToCallbacks(callback));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void PostExternalSourceEvent(WwiseShortID eventID, WwiseShortID fileID, IAudioObject audioObject, Collection<IAudioEventCallback> callbacks)
         {
+            RequestEvent(eventID, fileID, audioObject, ToCallbacks(callbacks));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void StopEvent(WwiseShortID eventID, IAudioObject audioObject)
         {
+            var audioObjectInternal = GetInternalObject(audioObject);
+            for (var i = mActiveEventRequests.Count - 1; i >= 0; --i)
+            {
+                var request = mActiveEventRequests[i];
+                if (request.AudioObject == audioObjectInternal && request.Event == eventID)
+                {
+                    StopPlayingID(request.PlayingID, audioObject);
+                }
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void StopPlayingID(WwiseShortID playingID, IAudioObject audioObject) { }
+        public void StopPlayingID(WwiseShortID playingID, IAudioObject audioObject) { StopPlayingID(playingID, audioObject, DefaultFadeOutTimeMs); }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void StopPlayingID(WwiseShortID playingID, IAudioObject audioObject, int fadeOutMs) { }
+        public void StopPlayingID(WwiseShortID playingID, IAudioObject audioObject, int fadeOutMs)
+        {
+            mWwiseInterface.StopPlayingID(playingID, fadeOutMs);
+            mAudioObjectForPlayingID.Remove(playingID);
+        }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void StopAll(IAudioObject audioObject)
         {
+            var audioObjectInternal = GetInternalObject(audioObject);
+            mWwiseInterface.GetPlayingIDsFromGameObject(audioObjectInternal.WwiseComponent.GameObject, mTempPlayingIDs);
+            for (var i = mTempPlayingIDs.Count - 1; i >= 0; --i)
+            {
+                StopPlayingID(mTempPlayingIDs[i], audioObject);
+            }
+
+            mEventsRequestedThisFrame.RemoveIf(request => request.AudioObject == audioObjectInternal);
+            RemoveObjectFromRequestQueue(audioObjectInternal);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void ReleaseCallback(IAudioEventCallback callback, IAudioObject audioObject)
         {
+            var audioObjectInternal = GetInternalObject(audioObject);
+            for (var i = mAudioObjectPendingRequests.Count - 1; i >= 0; --i)
+            {
+                var request = mAudioObjectPendingRequests[i];
+                if (request.AudioObject == audioObjectInternal && request.Callbacks.Remove(callback))
+                {
+                    (callback as IReleasableAudioEventCallback)?.OnEventReleased();
+                }
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SetSwitch(WwiseShortID switchGroup, WwiseShortID switchValue, IAudioObject audioObject)
         {
+            var audioObjectInternal = GetInternalObject(audioObject);
+            mWwiseInterface.SetSwitch(switchGroup, switchValue, audioObjectInternal.WwiseComponent.GameObject);
+            audioObjectInternal.Switches.Set(switchGroup, switchValue);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SetRtpc(WwiseShortID rtpcID, float rtpcValue, IAudioObject audioObject)
         {
+            var audioObjectInternal = GetInternalObject(audioObject);
+            mWwiseInterface.SetRtpc(rtpcID, rtpcValue, audioObjectInternal.WwiseComponent.GameObject);
+            audioObjectInternal.Rtpcs.Set(rtpcID, rtpcValue);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SetGlobalRtpc(WwiseShortID rtpcID, float rtpcValue)
         {
+            mWwiseInterface.SetRtpc(rtpcID, rtpcValue, 0);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void PostStringToProfiler(string message, AkMonitorErrorLevel level)
         {
+            mWwiseInterface.PostStringToProfiler(message, level);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -487,6 +534,8 @@ namespace Carbon.Audio.Unity
             }
 
             UpdateQueuedRequests();
+            UpdateUnregisteringAudioObjects();
+            ++mFrameNumber;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -499,6 +548,7 @@ namespace Carbon.Audio.Unity
         public void Shutdown()
         {
             mEventSystem.Unsubscribe(kFocusChangedDelegate);
+            mWwiseInterface.EventCallback -= OnWwiseEventCallback;
             AkCallbackManager.SetMonitoringCallback(AkMonitorErrorLevel.ErrorLevel_All, null);
             mWwiseInterface.UnregisterAkCallbackManagerEvent();
             mAudioSettings.MuteMusicEventID.ActionIfChanged -= OnOptionVolumeChanged;
@@ -793,7 +843,7 @@ namespace Carbon.Audio.Unity
         {
             const int maxQueuedEventDequeues = kMaxNumEventsToDequeuePerFrame;
             var queuedEvents                 = mQueuedEventRequests;
-            var eventsStillQueued            = mActiveEventRequests;
+            var eventsStillQueued            = mEventsStillQueued;
             eventsStillQueued.Clear();
             var numClientsAllowingReplays = 0;
 
@@ -821,7 +871,7 @@ namespace Carbon.Audio.Unity
                 var shouldRetry = response == AudioEventRequestResult.KillOldestPlayingID;
                 shouldRetry |= response == AudioEventRequestResult.SiblingExists;
                 shouldRetry |= response == AudioEventRequestResult.TooManyEventsInCategory;
-                shouldRetry &= numQueuedOperations > maxQueuedEventDequeues;
+                shouldRetry &= numQueuedOperations <= maxQueuedEventDequeues;
                 shouldRetry &= mWwiseInterface.CanPostQueuedRequests(request.AudioObject.ID);
                 if (shouldRetry)
                 {
@@ -853,8 +903,9 @@ namespace Carbon.Audio.Unity
             // At this point, our internal event request queue is still
             // in a valid state. 'eventsStillQueued' actually contains the active event
             // requests, so just swap it out with the queued events to finish off.
+            eventsStillQueued.AddRange(queuedEvents);
             mQueuedEventRequests      = eventsStillQueued;
-            mActiveEventRequests      = queuedEvents;
+            mEventsStillQueued        = queuedEvents;
             RuntimeLog.Detail(this, $"Post Queued Events. Still Queued: {eventsStillQueued.Count} | Active: {queuedEvents.Count}");
         }
 
@@ -910,6 +961,7 @@ namespace Carbon.Audio.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void RemoveEventFromRequestQueue(WwiseShortID eventID, AudioObjectInternal audioObjectInternal)
         {
+            mRequestsAudioObjectID = audioObjectInternal.ID;
             mAudioObjectPendingRequests.RemoveIf(audioObjectInternal.ID, IsRequestFromAudioObject, request => request.Callbacks.Clear());
             mQueuedEventRequests.RemoveIf(request => IsRequestFromAudioObject(request.AudioObject.ID));
             mActiveEventRequests.RemoveIf(request => IsRequestFromAudioObject(request.AudioObject.ID));
@@ -918,6 +970,7 @@ namespace Carbon.Audio.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void RemoveObjectFromRequestQueue(AudioObjectInternal audioObjectInternal)
         {
+            mRequestsAudioObjectID = audioObjectInternal.ID;
             mAudioObjectHasRequestedEvents.Remove(audioObjectInternal.ID);
             mAudioObjectPendingRequests.RemoveIf(audioObjectInternal.ID, IsRequestFromAudioObject, request => request.Callbacks.Clear());
             mQueuedEventRequests.RemoveIf(request => IsRequestFromAudioObject(request.AudioObject.ID));
@@ -1248,7 +1301,7 @@ namespace Carbon.Audio.Unity
             }
 
             var audioEventCategoryKey = mKeyValues.AudioEventCategoryIDKey;
-            var audioEventCategory = mAudioEventCategoriesReader.Find(eventID);
+            var audioEventCategory = mAudioEventCategoriesReader.Find(ProjectData.Events.Find(eventID).CategoryID);
             AssertAndThrow.If(audioEventCategory == null);
 
             query.Push(audioEventCategoryKey, audioEventCategory.ID);
@@ -1257,15 +1310,19 @@ namespace Carbon.Audio.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void LoadAudioEventProperties()
         {
+            mAudioEventPropertiesFilename = mAudioSettings.AudioEventPropertiesDBFilename;
             var audioEventPropertiesFilename = Path.ExpandWithStreamingAssets(mAudioEventPropertiesFilename);
             mAudioEventPropertiesReader.LoadIfNotLoaded(audioEventPropertiesFilename);
+            mAudioEventProperties.Database.LoadFromReader(audioEventPropertiesFilename, mAudioEventPropertiesReader);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void LoadKeyValues()
         {
+            mKeyValuesFilename = mAudioSettings.KeyValuesDBFilename;
             var keyValuesDbFilename = Path.ExpandWithStreamingAssets(mKeyValuesFilename);
             mKeyValuesReader.LoadIfNotLoaded(keyValuesDbFilename);
+            mKeyValues = mKeyValuesReader.KeyValues;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -1471,6 +1528,7 @@ namespace Carbon.Audio.Unity
             ScenePlayer.SceneSettings.AudioPrefab.Init(mSpawnPoolManager, 0);
             mWwiseInterface.ConnectToAuthoringTool();
             mWwiseInterface.RegisterAkCallbackManagerEvent();
+            mWwiseInterface.EventCallback += OnWwiseEventCallback;
 
             // Since this is happening at startup, make sure it's bulletproof and
             // we can find the key values name.

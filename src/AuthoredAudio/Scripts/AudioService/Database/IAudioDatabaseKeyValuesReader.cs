@@ -1,0 +1,9 @@
+namespace Carbon.Audio.Unity
+{
+    public interface IAudioDatabaseKeyValuesReader
+    {
+        AudioDatabaseKeyValues KeyValues { get; }
+
+        void LoadIfNotLoaded(string filename);
+    }
+}

@@ -1,0 +1,9 @@
+namespace Carbon.Audio.Unity
+{
+    public enum PlayFlags
+    {
+        None,
+        Interrupt,
+        Transfer
+    }
+}

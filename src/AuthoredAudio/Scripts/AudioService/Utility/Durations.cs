@@ -1,0 +1,7 @@
+namespace Carbon.Audio.Unity
+{
+    public static class Durations
+    {
+        public const int ZeroFade = 0;
+    }
+}

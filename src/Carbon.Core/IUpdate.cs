@@ -1,0 +1,7 @@
+namespace Carbon.Core
+{
+    public interface IUpdate
+    {
+        void Update();
+    }
+}

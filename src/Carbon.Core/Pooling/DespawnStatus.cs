@@ -1,0 +1,8 @@
+namespace Carbon.Core.Pooling
+{
+    public enum DespawnStatus
+    {
+        Active,
+        Despawned
+    }
+}

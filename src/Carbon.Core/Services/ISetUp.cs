@@ -1,0 +1,9 @@
+namespace Carbon.Core.Services
+{
+    public interface ISetUp
+    {
+        void SetUp();
+
+        void TearDown();
+    }
+}

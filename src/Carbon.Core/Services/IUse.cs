@@ -1,0 +1,9 @@
+namespace Carbon.Core.Services
+{
+    public interface IUse<T>
+    {
+        void Bind(T service);
+
+        void Unbind(T service);
+    }
+}

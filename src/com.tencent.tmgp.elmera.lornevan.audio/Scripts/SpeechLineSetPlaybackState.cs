@@ -1,0 +1,4 @@
+namespace Carbon.Audio.Unity {
+    public class SpeechLineSetPlaybackState {
+    }
+}

@@ -1,0 +1,33 @@
+// Stand-in for LitJson's JsonMapper: hands the writing on to System.Text.Json (LitJson is not served on NuGet here).
+using System.Text.Json;
+using System.Text.Json.Serialization.Metadata;
+
+namespace LitJson;
+
+public static class JsonMapper
+{
+    private static readonly JsonSerializerOptions sOptions = new JsonSerializerOptions
+    {
+        IncludeFields = true,
+        TypeInfoResolver = new DefaultJsonTypeInfoResolver { Modifiers = { RenameElements } }
+    };
+
+    public static string ToJson(object obj) => JsonSerializer.Serialize(obj, obj?.GetType() ?? typeof(object), sOptions);
+
+    // Members carrying [JsonElement(Name = ...)] are written under that name.
+    private static void RenameElements(JsonTypeInfo typeInfo)
+    {
+        if (typeInfo.Kind != JsonTypeInfoKind.Object)
+        {
+            return;
+        }
+        foreach (JsonPropertyInfo property in typeInfo.Properties)
+        {
+            object[] attributes = property.AttributeProvider?.GetCustomAttributes(typeof(JsonElementAttribute), true);
+            if (attributes is { Length: > 0 } && ((JsonElementAttribute)attributes[0]).Name is string name)
+            {
+                property.Name = name;
+            }
+        }
+    }
+}
