@@ -1,4 +1,5 @@
 // Stand-in for LitJson's JsonMapper: hands the writing on to System.Text.Json (LitJson is not served on NuGet here).
+using System.Linq;
 using System.Text.Json;
 using System.Text.Json.Serialization.Metadata;
 
@@ -17,14 +18,10 @@ public static class JsonMapper
     // Members carrying [JsonElement(Name = ...)] are written under that name.
     private static void RenameElements(JsonTypeInfo typeInfo)
     {
-        if (typeInfo.Kind != JsonTypeInfoKind.Object)
-        {
-            return;
-        }
         foreach (JsonPropertyInfo property in typeInfo.Properties)
         {
             object[] attributes = property.AttributeProvider?.GetCustomAttributes(typeof(JsonElementAttribute), true);
-            if (attributes is { Length: > 0 } && ((JsonElementAttribute)attributes[0]).Name is string name)
+            if (attributes?.FirstOrDefault() is JsonElementAttribute { Name: string name })
             {
                 property.Name = name;
             }

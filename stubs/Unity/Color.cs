@@ -5,18 +5,9 @@ namespace UnityEngine;
 
 public struct Color
 {
-    public float r;
-    public float g;
-    public float b;
-    public float a;
+    public float r, g, b, a;
 
-    public Color(float r, float g, float b, float a)
-    {
-        this.r = r;
-        this.g = g;
-        this.b = b;
-        this.a = a;
-    }
+    public Color(float r, float g, float b, float a) => (this.r, this.g, this.b, this.a) = (r, g, b, a);
 
     public Color(float r, float g, float b) : this(r, g, b, 1f)
     {

@@ -5,11 +5,7 @@ namespace UnityEngine;
 
 public enum LogType
 {
-    Error,
-    Assert,
-    Warning,
-    Log,
-    Exception
+    Error, Assert, Warning, Log, Exception
 }
 
 public static class Debug
@@ -22,19 +18,13 @@ public static class Debug
     public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
 
     // As Unity: a failed assertion is logged, not thrown.
-    public static void Assert(bool condition)
-    {
-        if (!condition)
-        {
-            Write(LogType.Assert, "Assertion failed");
-        }
-    }
+    public static void Assert(bool condition) => Assert(condition, null);
 
     public static void Assert(bool condition, object message)
     {
         if (!condition)
         {
-            Write(LogType.Assert, "Assertion failed: " + message);
+            Write(LogType.Assert, message == null ? "Assertion failed" : "Assertion failed: " + message);
         }
     }
 

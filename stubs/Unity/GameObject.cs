@@ -1,6 +1,7 @@
 // Stand-in for Unity's UnityEngine.GameObject (no Unity assembly can be had here).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using StandIns;
 using UnityEngine.SceneManagement;
 
@@ -54,17 +55,7 @@ public sealed class GameObject : Object
         return component;
     }
 
-    public T GetComponent<T>()
-    {
-        foreach (Component component in mComponents)
-        {
-            if (component is T match)
-            {
-                return match;
-            }
-        }
-        return default;
-    }
+    public T GetComponent<T>() => mComponents.OfType<T>().FirstOrDefault();
 
     public void SetActive(bool value)
     {
@@ -106,6 +97,7 @@ public sealed class GameObject : Object
 
     internal void LeaveScene() => SceneManager.GetRoots(mScene)?.Remove(this);
 
+    // OnDisable (if it was enabled and active) and OnDestroy for a script, then it leaves the GameObject.
     internal void RemoveComponent(Component component)
     {
         if (component is MonoBehaviour mb)
@@ -121,31 +113,16 @@ public sealed class GameObject : Object
 
     internal void DestroyNow()
     {
-        bool active = activeInHierarchy;
         Component[] components = mComponents.ToArray();
-        foreach (Component component in components)
-        {
-            if (component is MonoBehaviour mb && active && mb.enabled)
-            {
-                mb.SendUnityMessage("OnDisable");
-            }
-        }
-        Array.ForEach(components, component => (component as MonoBehaviour)?.SendUnityMessage("OnDestroy"));
+        Array.ForEach(components, RemoveComponent);
         while (transform.childCount > 0)
         {
             Transform child = transform.GetChild(transform.childCount - 1);
             DestroyImmediate(child.gameObject);
             transform.RemoveChild(child);
         }
-        if (transform.parent is null)
-        {
-            LeaveScene();
-        }
-        else
-        {
-            transform.parent.RemoveChild(transform);
-        }
+        LeaveScene();
+        transform.parent?.RemoveChild(transform);
         Array.ForEach(components, component => component.MarkDestroyed());
-        mComponents.Clear();
     }
 }

@@ -83,20 +83,12 @@ public class Object
         return (T)(Object)clone;
     }
 
-    internal void MarkDestroyed()
-    {
-        IsDestroyed = true;
-        IsDestroying = false;
-    }
+    internal void MarkDestroyed() => (IsDestroyed, IsDestroying) = (true, false);
 
     // Unity's fake-null: a destroyed object equals null.
     public static bool operator ==(Object a, Object b)
     {
-        if (a is null || b is null)
-        {
-            return (a is null || a.IsDestroyed) && (b is null || b.IsDestroyed);
-        }
-        return a.mInstanceID == b.mInstanceID;
+        return a is null || b is null ? (a is null || a.IsDestroyed) && (b is null || b.IsDestroyed) : a.mInstanceID == b.mInstanceID;
     }
 
     public static bool operator !=(Object a, Object b) => !(a == b);

@@ -6,18 +6,9 @@ namespace UnityEngine;
 
 public struct Quaternion
 {
-    public float x;
-    public float y;
-    public float z;
-    public float w;
+    public float x, y, z, w;
 
-    public Quaternion(float x, float y, float z, float w)
-    {
-        this.x = x;
-        this.y = y;
-        this.z = z;
-        this.w = w;
-    }
+    public Quaternion(float x, float y, float z, float w) => (this.x, this.y, this.z, this.w) = (x, y, z, w);
 
     public static Quaternion identity => new Quaternion(0f, 0f, 0f, 1f);
 

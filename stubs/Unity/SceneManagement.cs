@@ -1,6 +1,7 @@
 // Stand-in for Unity's UnityEngine.SceneManagement.Scene and SceneManager (no Unity assembly can be had here).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine.SceneManagement;
 
@@ -40,17 +41,7 @@ public static class SceneManager
         return scene;
     }
 
-    public static Scene GetSceneByName(string name)
-    {
-        foreach (Scene scene in sScenes.Keys)
-        {
-            if (scene.name == name)
-            {
-                return scene;
-            }
-        }
-        return default;
-    }
+    public static Scene GetSceneByName(string name) => sScenes.Keys.FirstOrDefault(scene => scene.name == name);
 
     public static Scene GetActiveScene()
     {
@@ -73,15 +64,7 @@ public static class SceneManager
 
     internal static List<GameObject> GetRoots(Scene scene) => sScenes.TryGetValue(scene, out List<GameObject> roots) ? roots : null;
 
-    internal static List<GameObject> AllRoots()
-    {
-        List<GameObject> all = new List<GameObject>();
-        foreach (List<GameObject> roots in sScenes.Values)
-        {
-            all.AddRange(roots);
-        }
-        return all;
-    }
+    internal static List<GameObject> AllRoots() => sScenes.Values.SelectMany(roots => roots).ToList();
 
     internal static void Reset()
     {

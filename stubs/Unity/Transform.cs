@@ -61,23 +61,11 @@ public class Transform : Component
         Quaternion worldRotation = rotation;
         bool wasActive = gameObject.activeInHierarchy;
         Scene oldScene = gameObject.scene;
-        if (mParent is null)
-        {
-            gameObject.LeaveScene();
-        }
-        else
-        {
-            mParent.mChildren.Remove(this);
-        }
+        gameObject.LeaveScene();    // no-op unless it was a root
+        mParent?.mChildren.Remove(this);
         mParent = parent;
-        if (parent is null)
-        {
-            gameObject.JoinScene(oldScene);
-        }
-        else
-        {
-            parent.mChildren.Add(this);
-        }
+        parent?.mChildren.Add(this);
+        gameObject.JoinScene(parent is null ? oldScene : default);   // a child takes its scene from its parent
         if (worldPositionStays)
         {
             SetPositionAndRotation(worldPosition, worldRotation);

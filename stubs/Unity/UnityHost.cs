@@ -7,10 +7,7 @@ namespace StandIns;
 
 public readonly struct GizmoCall
 {
-    public GizmoCall(string shape, Color color, Vector3 from, Vector3 to, float radius)
-    {
-        (Shape, Color, From, To, Radius) = (shape, color, from, to, radius);
-    }
+    public GizmoCall(string shape, Color color, Vector3 from, Vector3 to, float radius) => (Shape, Color, From, To, Radius) = (shape, color, from, to, radius);
 
     public string Shape { get; }    // "WireSphere" or "Line"
     public Color Color { get; }
@@ -32,16 +29,9 @@ public static class UnityHost
         Time.Advance(deltaTime);
         sBehaviours.RemoveAll(b => b.IsDestroyed);
         MonoBehaviour[] snapshot = sBehaviours.ToArray();
-        foreach (MonoBehaviour behaviour in snapshot)
-        {
-            if (!behaviour.IsDestroyed && !behaviour.Started && behaviour.isActiveAndEnabled)
-            {
-                behaviour.Started = true;
-                behaviour.SendUnityMessage("Start");
-            }
-        }
-        SendToStarted(snapshot, "Update");
-        SendToStarted(snapshot, "LateUpdate");
+        Send(snapshot, "Start");
+        Send(snapshot, "Update");
+        Send(snapshot, "LateUpdate");
         while (sPendingDestroys.Count > 0)
         {
             Object[] pending = sPendingDestroys.ToArray();
@@ -73,12 +63,14 @@ public static class UnityHost
         }
     }
 
-    private static void SendToStarted(MonoBehaviour[] behaviours, string message)
+    // Start goes to live, enabled scripts not yet started; Update and LateUpdate to those already started.
+    private static void Send(MonoBehaviour[] behaviours, string message)
     {
         foreach (MonoBehaviour behaviour in behaviours)
         {
-            if (!behaviour.IsDestroyed && behaviour.Started && behaviour.isActiveAndEnabled)
+            if (!behaviour.IsDestroyed && behaviour.isActiveAndEnabled && behaviour.Started != (message == "Start"))
             {
+                behaviour.Started = true;
                 behaviour.SendUnityMessage(message);
             }
         }

@@ -8,16 +8,9 @@ public struct Vector3
 {
     private const float kEpsilon = 1e-5f;
 
-    public float x;
-    public float y;
-    public float z;
+    public float x, y, z;
 
-    public Vector3(float x, float y, float z)
-    {
-        this.x = x;
-        this.y = y;
-        this.z = z;
-    }
+    public Vector3(float x, float y, float z) => (this.x, this.y, this.z) = (x, y, z);
 
     public static Vector3 zero => new Vector3(0f, 0f, 0f);
     public static Vector3 one => new Vector3(1f, 1f, 1f);

@@ -7,30 +7,25 @@ public static class AkWaapiClient
     private static bool sConnected;
 
     public static string ConnectedAddress { get; private set; }
-
     public static IReadOnlyList<(string Uri, string Args)> Calls => sCalls;
 
     public static bool Connect(string uri, uint port)
     {
-        ConnectedAddress = $"{uri}:{port}";
-        sConnected = true;
+        (ConnectedAddress, sConnected) = ($"{uri}:{port}", true);
         return true;
     }
 
     public static bool IsConnected() => sConnected;
-
     public static void Disconnect() => sConnected = false;
 
     public static bool Call(string uri, string args, string options, out string result)
     {
-        if (!sConnected)
+        if (sConnected)
         {
-            result = "";
-            return false;
+            sCalls.Add((uri, args));
         }
-        sCalls.Add((uri, args));
-        result = "{}";
-        return true;
+        result = sConnected ? "{}" : "";
+        return sConnected;
     }
 
     public static void Reset()

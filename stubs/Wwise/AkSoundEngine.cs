@@ -81,13 +81,8 @@ public static class AkSoundEngine
             return AKRESULT.AK_Fail;
         }
         Dictionary<uint, float> events = new Dictionary<uint, float>();
-        foreach (string rawLine in File.ReadAllLines(path))
+        foreach (string line in File.ReadAllLines(path).Select(l => l.Trim()).Where(l => l.Length > 0 && !l.StartsWith('#')))
         {
-            string line = rawLine.Trim();
-            if (line.Length == 0 || line.StartsWith('#'))
-            {
-                continue;
-            }
             string[] parts = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
             if (parts.Length != 2 || !float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float length))
             {
@@ -100,7 +95,8 @@ public static class AkSoundEngine
         return AKRESULT.AK_Success;
     }
 
-    public static AKRESULT UnloadBank(string in_pszString, IntPtr in_pInMemoryBankPtr) => sBanks.Remove(GetIDFromString(in_pszString)) ? AKRESULT.AK_Success : AKRESULT.AK_IDNotFound;
+    public static AKRESULT UnloadBank(string in_pszString, IntPtr in_pInMemoryBankPtr)
+        => sBanks.Remove(GetIDFromString(in_pszString)) ? AKRESULT.AK_Success : AKRESULT.AK_IDNotFound;
 
     public static uint PostEvent(uint in_eventID, GameObject in_gameObjectID, uint in_uFlags, AkCallbackManager.EventCallback in_pfnCallback, object in_pCookie)
     {
@@ -124,25 +120,21 @@ public static class AkSoundEngine
     public static AKRESULT GetPlayingIDsFromGameObject(GameObject in_GameObjId, ref uint io_ruNumIDs, uint[] out_aPlayingIDs)
     {
         ulong id = GetAkGameObjectID(in_GameObjId);
-        List<uint> ids = sPlaying.FindAll(p => p.GameObjID == id).ConvertAll(p => p.PlayingID);
-        if (out_aPlayingIDs == null || io_ruNumIDs == 0)
+        uint[] ids = sPlaying.Where(p => p.GameObjID == id).Select(p => p.PlayingID).ToArray();
+        bool fill = out_aPlayingIDs != null && io_ruNumIDs != 0;
+        io_ruNumIDs = fill ? (uint)Math.Min(ids.Length, Math.Min((int)io_ruNumIDs, out_aPlayingIDs.Length)) : (uint)ids.Length;
+        if (fill)
         {
-            io_ruNumIDs = (uint)ids.Count;
-            return AKRESULT.AK_Success;
+            Array.Copy(ids, out_aPlayingIDs, io_ruNumIDs);
         }
-        int count = Math.Min(ids.Count, Math.Min((int)io_ruNumIDs, out_aPlayingIDs.Length));
-        ids.CopyTo(0, out_aPlayingIDs, 0, count);
-        io_ruNumIDs = (uint)count;
         return AKRESULT.AK_Success;
     }
 
     // Ends the event at once: its end-of-event callback is delivered inside this call.
     public static void StopPlayingID(uint in_playingID, int in_uTransitionDuration)
     {
-        PlayingEvent playing = Find(in_playingID);
-        if (playing != null)
+        if (Find(in_playingID) is PlayingEvent playing && sPlaying.Remove(playing))
         {
-            sPlaying.Remove(playing);
             DeliverEnd(playing);
         }
     }
@@ -239,10 +231,7 @@ public static class AkSoundEngine
         return false;
     }
 
-    private static AKRESULT OnRegistered(GameObject gameObject, Action<ulong> store)
-    {
-        return IsRegistered(gameObject, out ulong id) ? Store(() => store(id)) : AKRESULT.AK_Fail;
-    }
+    private static AKRESULT OnRegistered(GameObject gameObject, Action<ulong> store) => IsRegistered(gameObject, out ulong id) ? Store(() => store(id)) : AKRESULT.AK_Fail;
 
     private static AKRESULT Store(Action store)
     {
@@ -251,7 +240,5 @@ public static class AkSoundEngine
     }
 
     private static void Report(AkMonitorErrorCode code, ulong gameObjID, string message)
-    {
-        AkCallbackManager.Monitor(code, AkMonitorErrorLevel.ErrorLevel_Error, 0, gameObjID, message);
-    }
+        => AkCallbackManager.Monitor(code, AkMonitorErrorLevel.ErrorLevel_Error, 0, gameObjID, message);
 }

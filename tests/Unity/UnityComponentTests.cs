@@ -27,10 +27,8 @@ namespace Carbon.Audio.Tests
             player.transform.position = new Vector3(1, 0, 1);
             host.Frames(2);
             Assert.Equal(new Vector3(1, 2, 1), listener.Position);
-            var lg = ((Component)listener).gameObject;
-            System.Console.WriteLine($"PROBE listener go {lg.name} pos {lg.transform.position} parent {lg.transform.parent?.name} {lg.transform.parent?.position} childCount {lg.transform.childCount} comps {lg.GetComponent<WwiseComponent>()}");
-            for (var t = lg.transform; t != null; t = t.parent) { System.Console.WriteLine($"PROBE up {t.name} {AkSoundEngine.TryGetObjectPosition(t.gameObject, out var hp, out _, out _)} {hp}"); }
-            for (int c = 0; c < lg.transform.childCount; ++c) { var ch = lg.transform.GetChild(c); System.Console.WriteLine($"PROBE child {ch.name} {AkSoundEngine.TryGetObjectPosition(ch.gameObject, out var hp, out _, out _)} {hp}"); }
+            Assert.True(AkSoundEngine.TryGetObjectPosition(listener.Transform.Parent.GetChild(0).gameObject, out var heard, out _, out _));
+            Assert.Equal(new Vector3(1, 2, 1), heard);
 
             virtualListener.enabled = false;
             player.transform.position = new Vector3(5, 0, 5);
@@ -38,7 +36,6 @@ namespace Carbon.Audio.Tests
             Assert.Equal(new Vector3(1, 2, 1), listener.Position);
 
             virtualListener.enabled = true;
-            host.Frames(1);
             Assert.Equal(new Vector3(5, 2, 5), listener.Position);
 
             var target = new GameObject("Target");

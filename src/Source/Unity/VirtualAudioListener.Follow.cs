@@ -2,23 +2,19 @@ using System.Runtime.CompilerServices;
 namespace Carbon.Audio.Unity {
 public partial class VirtualAudioListener
 {
-  private bool mFollowing;
-
   [MethodImpl(MethodImplOptions.NoInlining)]
   public void LateUpdate() {
-    if (this.mFollowing) {
-      this.mGlobalAudioListener.MoveTo(this.CalcTargetPosition());
-    }
+    HandleFollow();
   }
 
   [MethodImpl(MethodImplOptions.NoInlining)]
   private void HandleFollow() {
-    this.mFollowing = true;
+    this.mGlobalAudioListener.MoveTo(this.CalcTargetPosition());
   }
 
+  // Following is LateUpdate, which stops while the component is disabled: nothing else to let go.
   [MethodImpl(MethodImplOptions.NoInlining)]
   private void ClearFollow() {
-    this.mFollowing = false;
   }
 }
 }

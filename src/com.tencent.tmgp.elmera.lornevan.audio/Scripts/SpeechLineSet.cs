@@ -27,7 +27,7 @@ namespace Carbon.Audio.Unity {
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool TryGetCurrentSpeechLine( SpeechObject speechObject, out SpeechLine line, out SpeechService.SpeechRequestResult result ) {
             speechObject.CurrentLineSet = this;
-            bool hasLine = LinePosition >= 0 && LinePosition < Lines.Length;
+            bool hasLine = LinePosition < Lines.Length;
             line	= hasLine ? Lines[ LinePosition ] : default;
             result	= hasLine ? SpeechService.SpeechRequestResult.Success : SpeechService.SpeechRequestResult.DeniedLineEmpty;
             return hasLine;
