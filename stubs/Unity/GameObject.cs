@@ -67,8 +67,6 @@ public sealed class GameObject : Object
         }
     }
 
-    internal void SetActiveSilently(bool value) => mActiveSelf = value;
-
     // Sends OnEnable/OnDisable here and to the children whose activeInHierarchy follows this one.
     internal void ActiveInHierarchyChanged(bool active)
     {
@@ -97,7 +95,6 @@ public sealed class GameObject : Object
 
     internal void LeaveScene() => SceneManager.GetRoots(mScene)?.Remove(this);
 
-    // OnDisable (if it was enabled and active) and OnDestroy for a script, then it leaves the GameObject.
     internal void RemoveComponent(Component component)
     {
         if (component is MonoBehaviour mb)
@@ -113,8 +110,14 @@ public sealed class GameObject : Object
 
     internal void DestroyNow()
     {
+        // Every script hears OnDisable, then OnDestroy, while all components are still there (as in Unity).
         Component[] components = mComponents.ToArray();
-        Array.ForEach(components, RemoveComponent);
+        MonoBehaviour[] scripts = components.OfType<MonoBehaviour>().ToArray();
+        if (activeInHierarchy)
+        {
+            Array.ForEach(scripts.Where(mb => mb.enabled).ToArray(), mb => mb.SendUnityMessage("OnDisable"));
+        }
+        Array.ForEach(scripts, mb => mb.SendUnityMessage("OnDestroy"));
         while (transform.childCount > 0)
         {
             Transform child = transform.GetChild(transform.childCount - 1);
@@ -124,5 +127,6 @@ public sealed class GameObject : Object
         LeaveScene();
         transform.parent?.RemoveChild(transform);
         Array.ForEach(components, component => component.MarkDestroyed());
+        mComponents.Clear();
     }
 }

@@ -71,7 +71,7 @@ public class Object
         }
         GameObject source = original as GameObject ?? throw new NotSupportedException("The stand-in only instantiates GameObjects.");
         GameObject clone = new GameObject(source.name + "(Clone)");
-        clone.SetActiveSilently(source.activeSelf);
+        clone.SetActive(source.activeSelf);     // before any script is added, so no message is sent
         clone.transform.SetPositionAndRotation(source.transform.position, source.transform.rotation);
         foreach (Component component in source.Components)
         {
