@@ -183,8 +183,9 @@ namespace Carbon.Audio.Tests
         [Theory]
         [InlineData("Play_Unknown")]
         [InlineData("Play_Gunshot")]
+        [InlineData("Play_Orphan")]
         [InlineData("Play_UI_Click")]
-        public void InvalidUngroupedOrUnloadedEventsAreDenied(string eventName)
+        public void InvalidUncategorisedGroupOrUnloadedEventsAreDenied(string eventName)
         {
             using var host = new TestHost();
             host.Audio.LoadBank("Main");
