@@ -141,6 +141,11 @@ namespace Carbon.Audio.Unity
         // An object flagged for despawn is unregistered and pooled once its events have ended.
         private void UpdateUnregisteringAudioObjects()
         {
+            if (mUnregisteringAudioObjects.Count == 0)
+            {
+                return;
+            }
+
             foreach (var audioObjectInternal in new List<AudioObjectInternal>(mUnregisteringAudioObjects.Values))
             {
                 var gameObject = audioObjectInternal.WwiseComponent.GameObject;
