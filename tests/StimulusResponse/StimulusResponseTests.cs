@@ -36,7 +36,7 @@ namespace Carbon.Audio.Tests
         private static readonly WwiseShortID kGreet = new WwiseShortID("Greet");
 
         [Fact]
-        public void RespondToStimuliRunsTheResponsesByDescendingPriorityThenGivesTheContextsBack()
+        public void TheNextFrameRunsThePostedStimulusResponsesByDescendingPriorityThenGivesTheContextsBack()
         {
             using var host = new TestHost();
             var srs = ServiceFacade.Get<StimulusResponseService>();
@@ -50,7 +50,8 @@ namespace Carbon.Audio.Tests
             sender.Add("hero");
 
             srs.Post(new StimulusRequest(kGreet, sender, subject, global));
-            srs.RespondToStimuli();
+            Assert.Empty(log);
+            host.Frames();
 
             Assert.Equal(new[] { "high responds to hero", "high finished", "low responds to hero", "low finished" }, log);
             Assert.True(sender.IsEmpty());

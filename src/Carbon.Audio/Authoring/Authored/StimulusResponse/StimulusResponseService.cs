@@ -7,7 +7,7 @@ namespace Carbon.Audio.Unity.StimulusResponse
     using Core.Collections;
     using Core.Services;
 
-    public class StimulusResponseService : ISetUp
+    public class StimulusResponseService : ISetUp, IUpdate
     {
         public const int kAlwaysRespond = -1;
 
@@ -85,6 +85,12 @@ namespace Carbon.Audio.Unity.StimulusResponse
 
                 stimulus.Release();
             }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void IUpdate.Update()
+        {
+            RespondToStimuli();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
