@@ -33,6 +33,7 @@ public class Transform : Component
     public Vector3 up => rotation * Vector3.up;
     public Vector3 right => rotation * Vector3.right;
     public int childCount => mChildren.Count;
+    public Vector3 TransformPoint(Vector3 position) => this.position + rotation * position;   // no scale here
     public Transform GetChild(int index) => mChildren[index];
 
     public Transform parent

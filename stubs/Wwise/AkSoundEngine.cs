@@ -13,7 +13,7 @@ public static class AkSoundEngine
 
     private sealed class PlayingEvent
     {
-        public uint PlayingID, EventID, Flags;
+        public uint PlayingID, EventID, Flags, ExternalFileID;
         public ulong GameObjID;
         public float Length, EndTime;
         public AkCallbackManager.EventCallback Callback;
@@ -98,7 +98,9 @@ public static class AkSoundEngine
     public static AKRESULT UnloadBank(string in_pszString, IntPtr in_pInMemoryBankPtr)
         => sBanks.Remove(GetIDFromString(in_pszString)) ? AKRESULT.AK_Success : AKRESULT.AK_IDNotFound;
 
-    public static uint PostEvent(uint in_eventID, GameObject in_gameObjectID, uint in_uFlags, AkCallbackManager.EventCallback in_pfnCallback, object in_pCookie)
+    // The external sources name the files the event's external sources play; the first one is kept per playing ID.
+    public static uint PostEvent(uint in_eventID, GameObject in_gameObjectID, uint in_uFlags, AkCallbackManager.EventCallback in_pfnCallback, object in_pCookie,
+                                 uint in_cExternals = 0, AkExternalSourceInfo[] in_pExternalSources = null)
     {
         if (!IsRegistered(in_gameObjectID, out ulong id))
         {
@@ -111,11 +113,15 @@ public static class AkSoundEngine
             return AK_INVALID_PLAYING_ID;
         }
         sPlaying.Add(new PlayingEvent { PlayingID = sNextPlayingID, EventID = in_eventID, Flags = in_uFlags, GameObjID = id,
-            Length = length.Value, EndTime = Time.time + length.Value, Callback = in_pfnCallback, Cookie = in_pCookie });
+            Length = length.Value, EndTime = Time.time + length.Value, Callback = in_pfnCallback, Cookie = in_pCookie,
+            ExternalFileID = in_cExternals > 0 ? in_pExternalSources[0].idFile : 0 });
         return sNextPlayingID++;
     }
 
     public static uint GetEventIDFromPlayingID(uint in_playingID) => Find(in_playingID)?.EventID ?? 0;
+
+    // Reads back the external file a playing event was posted with (0: none, or not playing).
+    public static uint GetExternalSourceFileID(uint in_playingID) => Find(in_playingID)?.ExternalFileID ?? 0;
 
     public static AKRESULT GetPlayingIDsFromGameObject(GameObject in_GameObjId, ref uint io_ruNumIDs, uint[] out_aPlayingIDs)
     {

@@ -48,7 +48,9 @@ namespace Carbon.Audio.Tests
             using var host = new TestHost();
             var registeredBefore = host.Audio.QueryNumRegisteredObjects();
             var audioObject = Spawn(host);
-            var child = host.Audio.SpawnAudioObject(new GameObject("Parent").transform, "Child");
+            var cart = new GameObject("Cart");
+            cart.transform.position = new Vector3(10f, 0f, 0f);
+            var child = host.Audio.SpawnAudioObject(cart.transform, "Child");
             Assert.True(AkSoundEngine.IsGameObjectRegistered(EngineObject(audioObject)));
             Assert.True(AkSoundEngine.IsGameObjectRegistered(EngineObject(child)));
             Assert.Equal(registeredBefore + 2, host.Audio.QueryNumRegisteredObjects());
@@ -60,6 +62,22 @@ namespace Carbon.Audio.Tests
             AkSoundEngine.TryGetObjectPosition(EngineObject(audioObject), out var position, out var forward, out _);
             Assert.True(position == new Vector3(5f, 0f, -2f));
             Assert.True(forward == Vector3.right);
+            AkSoundEngine.TryGetObjectPosition(EngineObject(child), out position, out _, out _);
+            Assert.True(position == new Vector3(10f, 0f, 0f));
+
+            host.Audio.LoadBank("Main");
+            host.Audio.PostEvent(kExplosion, child);
+            audioObject.FollowListener = true;
+            host.Audio.Listener.Position = new Vector3(0f, 7f, 0f);
+            host.Frames();
+            AkSoundEngine.TryGetObjectPosition(EngineObject(child), out position, out _, out _);
+            Assert.True(position == new Vector3(10f, 0f, 0f));
+            AkSoundEngine.TryGetObjectPosition(EngineObject(audioObject), out position, out _, out _);
+            Assert.True(position == new Vector3(0f, 7f, 0f));
+            cart.transform.position = new Vector3(12f, 0f, 0f);
+            host.Frames();
+            AkSoundEngine.TryGetObjectPosition(EngineObject(child), out position, out _, out _);
+            Assert.True(position == new Vector3(12f, 0f, 0f));
 
             host.Audio.FlagAudioObjectForDespawn(audioObject);
             Assert.Throws<Carbon.Core.AssertionFailedException>(() => host.Audio.FlagAudioObjectForDespawn(audioObject));
@@ -235,12 +253,15 @@ namespace Carbon.Audio.Tests
             using var host = new TestHost();
             host.Audio.LoadBank("Main");
             var audioObject = Spawn(host);
-            var stoppedByEvent = Post(host, kExplosion, audioObject);
+            var stoppedByEvent = Post(host, kFootstep, audioObject);
+            var queued = Post(host, kFootstep, audioObject);
             var stoppedByID = Post(host, kMusic, audioObject);
             var other = Spawn(host, "Other");
-            var stoppedByAll = Post(host, kFootstep, other);
+            var stoppedByAll = Post(host, kExplosion, other);
             host.Frames();
-            host.Audio.StopEvent(kExplosion, audioObject);
+            var requested = Post(host, kFootstep, audioObject);
+            host.Audio.StopEvent(kFootstep, audioObject);
+            Assert.All(new[] { queued, requested }, recorder => Assert.Equal(new[] { "Requested", "Denied" }, recorder.Heard));
             host.Audio.StopPlayingID(stoppedByID.PlayingID, audioObject, 100);
             host.Audio.StopAll(other);
             Assert.All(new[] { stoppedByEvent, stoppedByID, stoppedByAll }, recorder => Assert.Equal("Ended", recorder.Heard.Last()));
@@ -248,6 +269,7 @@ namespace Carbon.Audio.Tests
 
             var active = Post(host, kMusic, audioObject);
             host.Frames();
+            Assert.Equal(new[] { "Requested", "Denied" }, queued.Heard);
             var pending = new Recorder();
             host.Audio.PostEvent(kExplosion, audioObject, new Carbon.Core.Collections.Collection<IAudioEventCallback> { active, pending });
             host.Audio.ReleaseCallback(active, audioObject);

@@ -51,6 +51,7 @@ namespace Carbon.Audio.Tests
             Assert.Equal(0, host.Speech.NumQueuedRequests);
             Assert.True(host.Speech.TryGetSpeechLineFromPlayingID(heard.PlayingID, out var line));
             Assert.Equal("Halt! Who goes there?", line.Text);
+            Assert.Equal(line.FileID.ID, AkSoundEngine.GetExternalSourceFileID(heard.PlayingID.ID));
 
             host.Frames(70);
             Assert.Equal(new[] { "Started", "Ended" }, heard.Heard);

@@ -25,14 +25,17 @@ namespace Carbon.Audio.Unity
         }
 
         /// <summary>
-        /// Removes the requests whose audio object's ID the predicate accepts, handing each to onRemoved.
+        /// Removes the requests whose audio object's ID the predicate accepts (and, when one is given, for that event),
+        /// handing each to onRemoved.
         /// </summary>
-        public void RemoveIf(ulong audioObjectID, Func<ulong, bool> isFromAudioObject, Action<AudioEventRequest> onRemoved)
+        public void RemoveIf(ulong audioObjectID, Func<ulong, bool> isFromAudioObject, Action<AudioEventRequest> onRemoved,
+                             WwiseShortID eventID = default)
         {
             for (var i = Count - 1; i >= 0; --i)
             {
                 var request = this[i];
-                if (request.AudioObject.ID == audioObjectID && isFromAudioObject(audioObjectID))
+                if (request.AudioObject.ID == audioObjectID && isFromAudioObject(audioObjectID)
+                    && (eventID == WwiseShortID.None || request.Event == eventID))
                 {
                     RemoveAt(i);
                     onRemoved(request);

@@ -73,6 +73,15 @@ namespace Carbon.Audio.Unity
 
         private bool IsRequestFromAudioObject(ulong audioObjectID) => audioObjectID == mRequestsAudioObjectID;
 
+        // A request dropped before its event ends: its callbacks hear that it will never play.
+        private static void AbandonCallbacks(AudioEventRequest request)
+        {
+            for (var i = 0; i < request.Callbacks.Count; ++i)
+            {
+                request.Callbacks[i].Abandon();
+            }
+        }
+
         private AudioEventRequest FindPostedRequest(WwiseShortID playingID)
         {
             for (var i = 0; i < mAudioObjectPendingRequests.Count; ++i)

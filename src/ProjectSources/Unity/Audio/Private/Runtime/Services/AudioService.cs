@@ -236,6 +236,9 @@ namespace Carbon.Audio.Unity
                     StopPlayingID(request.PlayingID, audioObject);
                 }
             }
+
+            mEventsRequestedThisFrame.RemoveIf(request => request.AudioObject == audioObjectInternal && request.Event == eventID);
+            RemoveEventFromRequestQueue(eventID, audioObjectInternal);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -962,9 +965,9 @@ namespace Carbon.Audio.Unity
         private void RemoveEventFromRequestQueue(WwiseShortID eventID, AudioObjectInternal audioObjectInternal)
         {
             mRequestsAudioObjectID = audioObjectInternal.ID;
-            mAudioObjectPendingRequests.RemoveIf(audioObjectInternal.ID, IsRequestFromAudioObject, request => request.Callbacks.Clear());
-            mQueuedEventRequests.RemoveIf(request => IsRequestFromAudioObject(request.AudioObject.ID));
-            mActiveEventRequests.RemoveIf(request => IsRequestFromAudioObject(request.AudioObject.ID));
+            mAudioObjectPendingRequests.RemoveIf(audioObjectInternal.ID, IsRequestFromAudioObject, AbandonCallbacks, eventID);
+            mQueuedEventRequests.RemoveIf(request => IsRequestFromAudioObject(request.AudioObject.ID) && request.Event == eventID);
+            mActiveEventRequests.RemoveIf(request => IsRequestFromAudioObject(request.AudioObject.ID) && request.Event == eventID);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -980,8 +983,8 @@ namespace Carbon.Audio.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void PostValidatedAudioEventRequest(AudioEventRequest request)
         {
-            var position = new AkSoundPosition(request.AudioObject.Position, request.AudioObject.Forward);
-            var playingID = mWwiseInterface.PostEvent(request.Event, request.AudioObject.WwiseComponent.GameObject, (int)LifetimeType.Destroyable, position);
+            var position = new AkSoundPosition(request.AudioObject.WwiseComponent.GameObject.GetPosition(), request.AudioObject.Forward);
+            var playingID = mWwiseInterface.PostEvent(request.Event, request.AudioObject.WwiseComponent.GameObject, (int)LifetimeType.Destroyable, position, request.ExternalSourceFileId);
             request.PlayingID = playingID;
             var categoryTracker = mCategoryTracker;
             var categoryID = request.CategoryID;
@@ -1226,13 +1229,21 @@ namespace Carbon.Audio.Unity
             var wwiseObject = audioObjectInternal.WwiseComponent;
             var parent      = audioObjectInternal.Transform.Parent;
             wwiseObject.SetActive(true);
+            if (audioObjectInternal.FollowListener)
+            {
+                audioObjectInternal.Position = Listener.Position;
+            }
+
+            // An object spawned under a transform follows it: its Position is relative to that transform.
+            var followsParent = audioObjectInternal.Parent != null;
             var wasPositionRequested = (audioObjectInternal.LastRequestedPositionFrame == mFrameNumber);
-            if (wasPositionRequested)
+            if (wasPositionRequested || followsParent)
             {
                 var currentPosition = (Vector3)wwiseObject.GameObject.GetPosition();
-                if (currentPosition != audioObjectInternal.Position)
+                var position = followsParent ? audioObjectInternal.Parent.TransformPoint(audioObjectInternal.Position) : audioObjectInternal.Position;
+                if (currentPosition != position)
                 {
-                    parent.SetPositionAndRotation(audioObjectInternal.Position, Quaternion.identity);
+                    parent.SetPositionAndRotation(position, Quaternion.identity);
                     audioObjectInternal.LastRequestedPositionTransform = audioObjectInternal.Position;
                     RuntimeLog.Detail(this, $"Set position to '{audioObjectInternal.Position}' for '{audioObjectInternal}'");
                 }

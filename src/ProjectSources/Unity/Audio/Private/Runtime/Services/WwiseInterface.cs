@@ -83,10 +83,14 @@ namespace Carbon.Audio.Unity
         }
 
         /// <param name="lifetime">A LifetimeType: the engine keeps every instance until it ends.</param>
-        public WwiseShortID PostEvent(WwiseShortID eventID, GameObject gameObject, int lifetime, AkSoundPosition position)
+        /// <param name="externalSourceFileID">The file the event's external source plays; None when it has none.</param>
+        public WwiseShortID PostEvent(WwiseShortID eventID, GameObject gameObject, int lifetime, AkSoundPosition position, WwiseShortID externalSourceFileID)
         {
             SetPosition(gameObject, position.Position, position.Forward, gameObject.transform.up);
-            var playingID = AkSoundEngine.PostEvent(eventID.ID, gameObject, kCallbackFlags, mEngineCallback, null);
+            var externalSources = externalSourceFileID == WwiseShortID.None
+                ? null
+                : new[] { new AkExternalSourceInfo { idFile = externalSourceFileID.ID } };
+            var playingID = AkSoundEngine.PostEvent(eventID.ID, gameObject, kCallbackFlags, mEngineCallback, null, (uint)(externalSources?.Length ?? 0), externalSources);
             SendToAuthoringTool("ak.soundengine.postEvent", new PostEventArguments(eventID.ID, AkSoundEngine.GetAkGameObjectID(gameObject)));
             return playingID;
         }
