@@ -75,7 +75,15 @@ namespace Carbon.Audio.Tests
             }
 
             Assert.Equal(new[] { 0, 1, 0 }, positions);
+            host.Settings.MaxAvailableLines = 3;
+            Assert.Equal(SpeechService.SpeechRequestResult.DeniedHigherPriorityPlaying,
+                         host.Speech.RequestSpeech(Event("VO_Greeting"), files, guard.Item1, guard.Item2));
+            Assert.Equal(0, lineSet.LinePosition);
+            host.Settings.MaxAvailableLines = 5;
+            host.Speech.RequestSpeech(Event("VO_Greeting"), files, guard.Item1, guard.Item2);
+            Assert.Equal(1, lineSet.LinePosition);
             host.Speech.ResetLinePosition(guard.Item1, lineSet);
+            host.Speech.RequestSpeech(Event("VO_Greeting"), files, guard.Item1, guard.Item2);
             Assert.Equal(0, lineSet.LinePosition);
         }
 
@@ -97,9 +105,15 @@ namespace Carbon.Audio.Tests
         {
             using var host = new TestHost();
             host.Audio.LoadBank("Main");
+            host.Settings.MaxAvailableLines = 2;
             var guard = Speaker(host, "Guard");
-            Request(host, guard, "VO_Alert", "Guard_Alert");
+            Recorder greeting = new Recorder(), alert = new Recorder();
+            Request(host, guard, "VO_Greeting", "Guard_Greeting", greeting);
             host.Frames(3);
+            Request(host, guard, "VO_Alert", "Guard_Alert", alert);
+            host.Frames(3);
+            Assert.Equal(new[] { "Started", "Ended" }, greeting.Heard);
+            Assert.Equal(new[] { "Started" }, alert.Heard);
             var heard = new Recorder();
             Assert.Equal(SpeechService.SpeechRequestResult.DeniedHigherPriorityPlaying, Request(host, guard, "VO_Greeting", "Guard_Greeting", heard));
             Assert.Equal(new[] { "Denied" }, heard.Heard);
@@ -108,17 +122,33 @@ namespace Carbon.Audio.Tests
             Assert.Equal(SpeechService.SpeechRequestResult.DeniedInCooldown, Request(host, guard, "VO_Taunt", "Guard_Greeting"));
             Assert.Equal(SpeechService.SpeechRequestResult.DeniedChance, Request(host, guard, "VO_Chatter", "Guard_Greeting"));
             Assert.Equal(SpeechService.SpeechRequestResult.Success, Request(host, guard, "VO_Greeting", "Guard_Greeting"));
+            Assert.Equal(SpeechService.SpeechRequestResult.Success, Request(host, Speaker(host, "Cook"), "VO_Greeting", "Guard_Greeting"));
+            Assert.Equal(SpeechService.SpeechRequestResult.DeniedHigherPriorityPlaying,
+                         Request(host, Speaker(host, "Smith"), "VO_Greeting", "Guard_Greeting"));
         }
 
         [Fact]
-        public void NextLineOfAPlayingSequenceSkipsTheCooldown()
+        public void ASpeakerSaysOneLineAtATimeAndTheNextOfASequenceSkipsTheCooldown()
         {
             using var host = new TestHost();
             host.Audio.LoadBank("Main");
             var guard = Speaker(host, "Guard");
-            Request(host, guard, "VO_Taunt", "Guard_Greeting");
+            Recorder first = new Recorder(), second = new Recorder(), next = new Recorder();
+            Request(host, guard, "VO_Taunt", "Guard_Greeting", first);
+            Request(host, guard, "VO_Taunt", "Guard_Greeting", second);
             host.Frames(3);
-            Assert.Equal(SpeechService.SpeechRequestResult.Success, Request(host, guard, "VO_Taunt", "Guard_Greeting"));
+            Assert.Equal(new[] { "Started" }, first.Heard);
+            Assert.Empty(second.Heard);
+            host.Frames(62);
+            Assert.Equal(new[] { "Started", "Ended" }, first.Heard);
+            Assert.Equal(new[] { "Started" }, second.Heard);
+
+            Assert.Equal(SpeechService.SpeechRequestResult.Success, Request(host, guard, "VO_Taunt", "Guard_Greeting", next));
+            host.Frames(30);
+            Assert.Empty(next.Heard);
+            host.Frames(35);
+            Assert.Equal(new[] { "Started", "Ended" }, second.Heard);
+            Assert.Equal(new[] { "Started" }, next.Heard);
             host.Frames(130);
             Assert.Equal(SpeechService.SpeechRequestResult.DeniedInCooldown, Request(host, guard, "VO_Taunt", "Guard_Greeting"));
         }
@@ -133,6 +163,13 @@ namespace Carbon.Audio.Tests
             Request(host, Speaker(host, "Captain"), "VO_Alert", "Guard_Alert", alert);
             host.Frames(3);
             Assert.True(alert.PlayingID.ID < greeting.PlayingID.ID);
+
+            var aside = new Recorder();
+            Request(host, Speaker(host, "Smith"), "VO_Aside", "Guard_Greeting", aside);
+            host.Frames(30);
+            Assert.Empty(aside.Heard);
+            host.Frames(35);
+            Assert.Equal(new[] { "Started" }, aside.Heard);
 
             Request(host, Speaker(host, "Cook"), "VO_Greeting", "Guard_Greeting", late);
             host.Frames(1, 3f);
@@ -166,13 +203,35 @@ namespace Carbon.Audio.Tests
             host.Frames(2);
             Assert.Equal(new[] { "Started", "Ended" }, other.Heard);
             Assert.Equal(new[] { "Denied" }, removed.Heard);
+
+            Request(host, guard, "VO_Greeting", "Guard_Greeting", removed = new Recorder());
+            host.Frames();
+            host.Speech.StopPlayingSpeech(guard.Item1);
+            host.Frames(3);
+            Assert.Equal(new[] { "Denied" }, removed.Heard);
+            Request(host, guard, "VO_Greeting", "Guard_Greeting", removed = new Recorder());
+            host.Frames(3);
+            Assert.Equal(new[] { "Started" }, removed.Heard);
         }
 
         [Fact]
         public void SpeakerTagOverridesAndRequiredEventTags()
         {
             using var host = new TestHost();
-            var guard = Speaker(host, "Guard").Item1;
+            host.Audio.LoadBank("Main");
+            var speaker = Speaker(host, "Guard");
+            var guard = speaker.Item1;
+            var files = new AudioTagCollection();
+            files.Push(AudioTags.kAllLocalizedFilesPrefix, new WwiseShortID("Guard_Greeting"));
+            host.Speech.SetOverrideAudioTag(guard, new AudioTag(AudioTags.kAllLocalizedFilesPrefix, new WwiseShortID("Guard_Alert")));
+            var heard = new Recorder();
+            host.Speech.RequestSpeech(Event("VO_Greeting"), files, guard, speaker.Item2, heard);
+            host.Frames(3);
+            Assert.True(host.Speech.TryGetSpeechLineFromPlayingID(heard.PlayingID, out var line));
+            Assert.Equal("Intruder!", line.Text);
+            Assert.Equal(new WwiseShortID("Guard_Greeting"), files.SearchForPrefix(AudioTags.kAllLocalizedFilesPrefix).Value);
+            host.Speech.ClearOverrideAudioTag(guard, AudioTags.kAllLocalizedFilesPrefix);
+
             var mood = new WwiseShortID("Mood");
             host.Speech.SetOverrideAudioTag(guard, new AudioTag(mood, new WwiseShortID("Calm")));
             host.Speech.SetOverrideAudioTag(guard, new AudioTag(mood, new WwiseShortID("Angry")));

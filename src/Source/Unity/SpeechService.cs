@@ -163,7 +163,7 @@ public class SpeechService
 
     bool wouldNormallyDeny = higherPriorityOrNewRequest == false && !nextLineInSequenceContinuation; 
 
-    if ((mSpeechEventTracker.ObjectLastPlayedTime.Count + mQueuedRequests.Count < mAudioServiceSettings.MaxAvailableLines || nextLineInSequenceContinuation) &&
+    if ((mSpeechEventTracker.PlayingObjects.Count + mQueuedRequests.Count < mAudioServiceSettings.MaxAvailableLines || nextLineInSequenceContinuation) &&
       (wouldNormallyDeny == false)) 
     {
       var overrideResult = EvaluateCooldownAndProbabilityCheck(speechObject, properties, nextLineInSequenceContinuation);
@@ -224,6 +224,7 @@ public class SpeechService
                                                                  WwiseShortID fileID,
                                                                  SpeechObject speechObject,
                                                                  out SpeechService.ResolvedSpeechRequest resolvedRequest) {
+    eventTags = ApplyAudioTagOverrides(eventTags, speechObject);
     if (this.TryFindEventProperties(eventTags, out var properties) == false) {
       LogError($"Failed to find a given speech event for tags: {eventTags}");
       resolvedRequest = default;
@@ -259,6 +260,8 @@ public class SpeechService
                                                                  AudioTagCollection fileTags,
                                                                  SpeechObject speechObject,
                                                                  out SpeechService.ResolvedSpeechRequest resolvedRequest) {
+    eventTags = ApplyAudioTagOverrides(eventTags, speechObject);
+    fileTags = ApplyAudioTagOverrides(fileTags, speechObject);
     if (this.TryFindEventProperties(eventTags, out var properties) == false) {
       LogError($"Failed to find a given speech event for tags: {eventTags}");
       resolvedRequest = default;
@@ -290,6 +293,21 @@ public class SpeechService
     }
   }
 
+  // The request's tags with the speaker's overrides in place of the tags of the same keys: a copy, the caller's stay as they are.
+  [MethodImpl(MethodImplOptions.NoInlining)]
+  private static AudioTagCollection ApplyAudioTagOverrides(AudioTagCollection tags, SpeechObject speechObject) {
+    if (speechObject.AudioTagOverrides.Count == 0) {
+      return tags;
+    }
+
+    var overridden = new AudioTagCollection(tags.Count);
+    overridden.Overwrite(tags);
+    foreach (var tag in speechObject.AudioTagOverrides) {
+      if (overridden.HasKey(tag.Key)) overridden.Push(tag.Key, tag.Value);
+    }
+    return overridden;
+  }
+
   [MethodImpl(MethodImplOptions.NoInlining)]
   public SpeechService.SpeechRequestResult RequestSpeech(AudioTagCollection eventTags,
                                                          AudioTagCollection fileTags,
@@ -301,6 +319,7 @@ public class SpeechService
                                            speechObject,
                                            out var resolvedRequest);
     if (result == SpeechService.SpeechRequestResult.Success) CanPlayOrQueueSpeech(speechObject, resolvedRequest.Properties, out result, speechObject.CurrentLineSet);
+    if (result != SpeechService.SpeechRequestResult.Success && resolvedRequest.IsLine) speechObject.CurrentLineSet.RestoreLinePosition();
     if (result == SpeechService.SpeechRequestResult.Success) {
       QueuedSpeechRequest playingRequest;
       if (mSpeechEventTracker.PlayingObjects.TryGetValue(speechObject.Key, out playingRequest) &&
@@ -346,6 +365,7 @@ public class SpeechService
                                            speechObject,
                                            out var resolvedRequest);
     if (result == SpeechService.SpeechRequestResult.Success) CanPlayOrQueueSpeech(speechObject, resolvedRequest.Properties, out result, speechObject.CurrentLineSet);
+    if (result != SpeechService.SpeechRequestResult.Success && resolvedRequest.IsLine) speechObject.CurrentLineSet.RestoreLinePosition();
 
     if (result == SpeechService.SpeechRequestResult.Success) {
       QueuedSpeechRequest playingRequest;
@@ -415,7 +435,7 @@ public class SpeechService
       return;
     }
 
-    lineSet.ZeroLinePosition();
+    lineSet.ResetLinePosition();
   }
 
   [MethodImpl(MethodImplOptions.NoInlining)]
@@ -441,8 +461,12 @@ public class SpeechService
 
       if (request.TimeToStartSampleTime > request.CurrentSampleTime + AudioConstants.kSpeechRequestShiftBeforeSeconds * 1000f) break;
 
+      // A line waits while the highest active priority blocks it, and while its speaker talks unless it is more important.
+      if (request.IsBlockedByGlobalPriority(mSpeechEventTracker.HighestActivePriority) ||
+          mSpeechEventTracker.PlayingObjects.TryGetValue(request.SpeechObject.Key, out var playingRequest) && !playingRequest.CanBeInterrupt(request)) continue;
 
       mQueuedRequests.RemoveAt(--i);
+      if (playingRequest != null) mAudioService.StopEvent(playingRequest.Properties.PlaybackEvent, playingRequest.AudioObject);
       PlayQueuedSpeechRequest(request);
 
       if (request.PlayFlags == PlayFlags.Interrupt) {
@@ -506,7 +530,7 @@ public class SpeechService
     }
 
     if (mSpeechEventTracker.PlayingObjects.TryGetValue(key, out var playingRequest)) {
-      mAudioService.StopPlayingID(speechObject.CurrentlyPlayingPlaybackID, playingRequest.AudioObject);
+      mAudioService.StopEvent(playingRequest.Properties.PlaybackEvent, playingRequest.AudioObject);
     }
   }
 
@@ -514,6 +538,8 @@ public class SpeechService
   private void PlayQueuedSpeechRequest(QueuedSpeechRequest queuedRequest) {
       mAudioService.StopSystemCallbacks(queuedRequest.SpeechObject.Key);
       mSpeechEventTracker.PlayingObjects[queuedRequest.SpeechObject.Key] = queuedRequest;
+      queuedRequest.Start = mAudioService.CurrentTimeStamp;
+      queuedRequest.End = queuedRequest.Start + (long)(queuedRequest.Line.Length * 1000f);
  
       var callbacks = new Collection< IAudioEventCallback >(2) { QueuedSpeechRequestCallback.Reserve(mSpeechEventTracker, queuedRequest) };
       if (queuedRequest.Callback != null) callbacks.Add(queuedRequest.Callback);

@@ -10,8 +10,12 @@ namespace Carbon.Audio.Unity {
         public SpeechLine[]	Lines			{ [MethodImpl(MethodImplOptions.NoInlining)] get; private set; }
         public int			LinePosition	{ [MethodImpl(MethodImplOptions.NoInlining)] get; private set; } = -1;
 
+        // where the last advance started from, for a request that is denied after it
+        private int mLinePositionBeforeAdvance = -1;
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool TryIncrementLinePosition() {
+            mLinePositionBeforeAdvance = LinePosition;
             if ( LinePosition + 1 >= Lines.Length ) {
                 return false;
             }
@@ -22,6 +26,17 @@ namespace Carbon.Audio.Unity {
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void ZeroLinePosition() {
             LinePosition = 0;
+        }
+
+        // the next request takes the first line
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void ResetLinePosition() {
+            LinePosition = -1;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void RestoreLinePosition() {
+            LinePosition = mLinePositionBeforeAdvance;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
