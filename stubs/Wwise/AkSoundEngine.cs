@@ -27,6 +27,7 @@ public static class AkSoundEngine
     private static readonly Dictionary<uint, Dictionary<uint, float>> sBanks = new Dictionary<uint, Dictionary<uint, float>>();
     private static readonly List<PlayingEvent> sPlaying = new List<PlayingEvent>();
     private static readonly Dictionary<(ulong, uint), float> sRtpcs = new Dictionary<(ulong, uint), float>();   // object 0 = global
+    private static readonly Dictionary<(ulong, uint), (float From, float Start, float Duration)> sRtpcRamps = new Dictionary<(ulong, uint), (float, float, float)>();
     private static readonly Dictionary<(ulong, uint), uint> sSwitches = new Dictionary<(ulong, uint), uint>();
     private static readonly Dictionary<ulong, (Vector3, Vector3, Vector3)> sPositions = new Dictionary<ulong, (Vector3, Vector3, Vector3)>();
     private static uint sNextPlayingID = 1;
@@ -145,16 +146,22 @@ public static class AkSoundEngine
         }
     }
 
-    public static AKRESULT SetRTPCValue(uint in_rtpcID, float in_value) => SetRTPCValue(in_rtpcID, in_value, null);
+    public static AKRESULT SetRTPCValue(uint in_rtpcID, float in_value, GameObject in_gameObjectID) => SetRTPCValue(in_rtpcID, in_value, in_gameObjectID, 0);
 
-    public static AKRESULT SetRTPCValue(uint in_rtpcID, float in_value, GameObject in_gameObjectID)
+    // Over in_uValueChangeDuration ms the value moves linearly from the one it had to the new one.
+    public static AKRESULT SetRTPCValue(uint in_rtpcID, float in_value, GameObject in_gameObjectID, int in_uValueChangeDuration)
     {
-        return in_gameObjectID is null ? Store(() => sRtpcs[(0, in_rtpcID)] = in_value) : OnRegistered(in_gameObjectID, id => sRtpcs[(id, in_rtpcID)] = in_value);
+        void Set((ulong, uint) key)
+        {
+            sRtpcRamps[key] = (TryGetRtpc(key, out float current) ? current : in_value, Time.time, in_uValueChangeDuration / 1000f);
+            sRtpcs[key] = in_value;
+        }
+        return in_gameObjectID is null ? Store(() => Set((0, in_rtpcID))) : OnRegistered(in_gameObjectID, id => Set((id, in_rtpcID)));
     }
 
     public static AKRESULT GetRTPCValue(uint in_rtpcID, GameObject in_gameObjectID, uint in_playingID, out float out_rValue, ref int io_rValueType)
     {
-        bool found = sRtpcs.TryGetValue((GetAkGameObjectID(in_gameObjectID), in_rtpcID), out out_rValue) || sRtpcs.TryGetValue((0, in_rtpcID), out out_rValue);
+        bool found = TryGetRtpc((GetAkGameObjectID(in_gameObjectID), in_rtpcID), out out_rValue) || TryGetRtpc((0, in_rtpcID), out out_rValue);
         return found ? AKRESULT.AK_Success : AKRESULT.AK_IDNotFound;
     }
 
@@ -210,10 +217,24 @@ public static class AkSoundEngine
         sBanks.Clear();
         sPlaying.Clear();
         sRtpcs.Clear();
+        sRtpcRamps.Clear();
         sSwitches.Clear();
         sPositions.Clear();
         sNextPlayingID = 1;
         AkCallbackManager.SetMonitoringCallback(0, null);
+    }
+
+    private static bool TryGetRtpc((ulong, uint) key, out float value)
+    {
+        if (!sRtpcs.TryGetValue(key, out value))
+        {
+            return false;
+        }
+        if (sRtpcRamps.TryGetValue(key, out var ramp) && Time.time < ramp.Start + ramp.Duration)
+        {
+            value = ramp.From + (value - ramp.From) * (Time.time - ramp.Start) / ramp.Duration;
+        }
+        return true;
     }
 
     private static PlayingEvent Find(uint playingID) => sPlaying.Find(p => p.PlayingID == playingID);

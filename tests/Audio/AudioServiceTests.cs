@@ -156,9 +156,12 @@ namespace Carbon.Audio.Tests
             var audioObject = Spawn(host);
             var first = Post(host, kFootstep, audioObject);
             host.Frames();
+            host.Settings.MaxQueuedEvents = 1;
             var second = Post(host, kFootstep, audioObject);
+            var overQueueLimit = Post(host, kFootstep, audioObject);
             host.Frames(10);
             Assert.Equal(new[] { "Requested" }, second.Heard);
+            Assert.Equal(new[] { "Requested", "Denied" }, overQueueLimit.Heard);
 
             host.Frames(30);
             Assert.Equal(new[] { "Requested", "Started", "Ended" }, first.Heard);
@@ -319,6 +322,7 @@ namespace Carbon.Audio.Tests
             var loudness = new WwiseShortID("Loudness");
             Assert.False(host.Audio.TryFindAudioEventProperties(kFootstep, audioObject, out _));
             host.Audio.ReloadAudioEventConfigData();
+            Assert.False(host.Audio.TryFindAudioEventProperties(new WwiseShortID("Play_Unknown"), audioObject, out _));
             Assert.True(host.Audio.TryFindAudioEventProperties(kFootstep, audioObject, out var properties));
             Assert.Equal(new WwiseShortID("Loud"), properties[loudness].Value);
 
@@ -349,6 +353,8 @@ namespace Carbon.Audio.Tests
             Assert.Equal(-20f, Global(host.Settings.VolumeSpeechEventID), 2);
             host.Settings.MasterAudioVolume.Value = 0.5f;
             Assert.Equal(-6.02f, Global(host.Settings.VolumeMasterEventID), 2);
+            Assert.Equal(-96f, Global(host.Settings.VolumeMusicEventID));
+            Assert.Equal(-20f, Global(host.Settings.VolumeSpeechEventID), 2);
         }
 
         [Fact]

@@ -184,11 +184,11 @@ public class SpeechService
                                                                                 SpeechEventProperties properties,
                                                                                 bool isNextLineInSequenceCont) {
     if (this.mSpeechEventTracker.ObjectLastPlayedTime.TryGetValue(speechObject.Key, out var elapsed)) {
-      if (isNextLineInSequenceCont == false && elapsed + properties.Cooldown * 1000f > mAudioService.CurrentTimeStamp) {
+      if (isNextLineInSequenceCont == false && elapsed + properties.MinCooldown * 1000f > mAudioService.CurrentTimeStamp) {
         return SpeechService.SpeechRequestResult.DeniedInCooldown;
       }
 
-      if (elapsed + properties.MinCooldown * 1000f <= mAudioService.CurrentTimeStamp) {
+      if (elapsed + properties.Cooldown * 1000f <= mAudioService.CurrentTimeStamp) {
         // We had a last played time and that time was sufficiently long ago.
         return SpeechService.SpeechRequestResult.Success;
       }

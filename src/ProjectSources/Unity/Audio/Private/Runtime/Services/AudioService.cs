@@ -420,6 +420,9 @@ namespace Carbon.Audio.Unity
             var registered = mWwiseInterface.RegisterGameObject(gameObject, gameObjectName);
             if (registered == false)
             {
+                mAllAudioObjects.Remove(audioObjectInternal.ID);
+                mSpawnPoolManager.Despawn(audioObjectInternal.Transform.Parent);
+                audioObjectInternal.Reset();
                 mAudioObjectInternalPool.Despawn(audioObjectInternal);
                 return null;
             }
@@ -465,6 +468,9 @@ namespace Carbon.Audio.Unity
             var registered = mWwiseInterface.RegisterGameObject(gameObject, gameObjectName);
             if (registered == false)
             {
+                mAllAudioObjects.Remove(audioObjectInternal.ID);
+                mSpawnPoolManager.Despawn(audioObjectInternal.Transform.Parent);
+                audioObjectInternal.Reset();
                 mAudioObjectInternalPool.Despawn(audioObjectInternal);
                 return null;
             }
@@ -553,6 +559,9 @@ namespace Carbon.Audio.Unity
             mEventSystem.Unsubscribe(kFocusChangedDelegate);
             mWwiseInterface.EventCallback -= OnWwiseEventCallback;
             AkCallbackManager.SetMonitoringCallback(AkMonitorErrorLevel.ErrorLevel_All, null);
+#if DEBUG
+            Application.lowMemory -= OnLowMemory;
+#endif
             mWwiseInterface.UnregisterAkCallbackManagerEvent();
             mAudioSettings.MuteMusicEventID.ActionIfChanged -= OnOptionVolumeChanged;
             mAudioSettings.MasterAudioVolume.ActionIfChanged -= OnOptionMasterVolumeChanged;
@@ -563,7 +572,9 @@ namespace Carbon.Audio.Unity
             mSpawnPoolManager.Despawn(AudioObject2D.Transform.Parent);
             mSpawnPoolManager.Despawn(AudioObjectNIS.Transform.Parent);
             mSpawnPoolManager.Despawn(AudioObjectMusic.Transform.Parent);
+            mSpawnPoolManager.Despawn(Listener.Transform.Parent);
             mSpawnPoolManager.Despawn(AudioObjectAtListener.Transform.Parent);
+            mSpawnPoolManager.Despawn(mDefaultListenerGameObject.transform.parent);
             mSpawnPoolManager.Despawn(mDefaultListenerGameObject);
 
             UnityEngine.Object.DestroyImmediate(ksGameObjectAtOrigin);
@@ -600,6 +611,12 @@ namespace Carbon.Audio.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool TryFindAudioEventProperties(WwiseShortID eventID, IAudioObject audioObject, out AudioEventProperties audioEventProperties)
         {
+            if (ProjectData.Events.Find(eventID) == null)
+            {
+                audioEventProperties = null;
+                return false;
+            }
+
             mAudioEventPropertiesQuery.Clear();
             PopulateEventPropertiesQuery(eventID, audioObject, mAudioEventPropertiesQuery);
             return mAudioEventPropertiesReader.TryFind(eventID, mAudioEventPropertiesQuery, out audioEventProperties);
@@ -702,10 +719,16 @@ namespace Carbon.Audio.Unity
         /// Adds an audio event request to the queue.
         /// </summary>
         /// <param name="request"> The request for the audio system to post an event. </param>
+        /// <param name="reason"> Why it could not be posted; it is denied for it when the queue is full. </param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void QueueEventRequest(AudioEventRequest request)
+        private void QueueEventRequest(AudioEventRequest request, AudioEventRequestResult reason)
         {
-            AssertAndThrow.That(mQueuedEventRequests.Count < mAudioSettings.MaxQueuedEvents);
+            if (mQueuedEventRequests.Count >= mAudioSettings.MaxQueuedEvents)
+            {
+                DenyEventRequest(request, reason);
+                return;
+            }
+
             mQueuedEventRequests.Add(request);
         }
 
@@ -723,7 +746,7 @@ namespace Carbon.Audio.Unity
             // regarding the failed request.
             if (RequiresPlayNoKill(validationResultType))
             {
-                QueueEventRequest(request);
+                QueueEventRequest(request, validationResultType);
                 return;
             }
 
@@ -1375,9 +1398,6 @@ namespace Carbon.Audio.Unity
             var linearVolumeLevel = mOptionsVolumeMaster.Value;
             var dbVolumeLevel = AudioExtensions.DbFromLinearVolumeLevel(linearVolumeLevel);
             mWwiseInterface.SetRtpc(mAudioSettings.VolumeMasterEventID, dbVolumeLevel, 0);
-            mWwiseInterface.SetRtpc(mAudioSettings.VolumeSfxEventID, dbVolumeLevel, 0);
-            mWwiseInterface.SetRtpc(mAudioSettings.VolumeMusicEventID, dbVolumeLevel, 0);
-            mWwiseInterface.SetRtpc(mAudioSettings.VolumeSpeechEventID, dbVolumeLevel, 0);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

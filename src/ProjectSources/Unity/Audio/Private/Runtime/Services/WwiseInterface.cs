@@ -130,7 +130,7 @@ namespace Carbon.Audio.Unity
             handlers.Add((handler, data));
         }
 
-        public void SetRtpc(WwiseShortID rtpcID, float value, int transitionMs) => AkSoundEngine.SetRTPCValue(rtpcID.ID, value);
+        public void SetRtpc(WwiseShortID rtpcID, float value, int transitionMs) => AkSoundEngine.SetRTPCValue(rtpcID.ID, value, null, transitionMs);
 
         public void SetRtpc(WwiseShortID rtpcID, float value, GameObject gameObject) => AkSoundEngine.SetRTPCValue(rtpcID.ID, value, gameObject);
 
