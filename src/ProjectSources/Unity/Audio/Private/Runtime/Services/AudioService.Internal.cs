@@ -166,14 +166,20 @@ namespace Carbon.Audio.Unity
 
                 mWwiseInterface.UnregisterGameObject(gameObject);
                 mUnregisteringAudioObjects.Remove(audioObjectInternal.ID);
-                mAllAudioObjects.Remove(audioObjectInternal.ID);
-                mAllAudioObjectInterfaces.Remove(audioObjectInternal);
-                mSpawnPoolManager.Despawn(audioObjectInternal.Transform.Parent);
-                audioObjectInternal.DespawnStatus = DespawnStatus.Despawned;
-                audioObjectInternal.Reset();
-                mAudioObjectInternalPool.Despawn(audioObjectInternal);
+                ReleaseAudioObjectInternal(audioObjectInternal);
                 RuntimeLog.Detail(this, $"Unregistered and despawned audio object '{audioObjectInternal}'.");
             }
+        }
+
+        // Gives an object that is not registered with the sound engine back to the pool, with its proxy.
+        private void ReleaseAudioObjectInternal(AudioObjectInternal audioObjectInternal)
+        {
+            mAllAudioObjects.Remove(audioObjectInternal.ID);
+            mAllAudioObjectInterfaces.Remove(audioObjectInternal);
+            mSpawnPoolManager.Despawn(audioObjectInternal.Transform.Parent);
+            audioObjectInternal.DespawnStatus = DespawnStatus.Despawned;
+            audioObjectInternal.Reset();
+            mAudioObjectInternalPool.Despawn(audioObjectInternal);
         }
 
         private void GenerateVerboseAudioDiagnostics(string reason)

@@ -420,10 +420,7 @@ namespace Carbon.Audio.Unity
             var registered = mWwiseInterface.RegisterGameObject(gameObject, gameObjectName);
             if (registered == false)
             {
-                mAllAudioObjects.Remove(audioObjectInternal.ID);
-                mSpawnPoolManager.Despawn(audioObjectInternal.Transform.Parent);
-                audioObjectInternal.Reset();
-                mAudioObjectInternalPool.Despawn(audioObjectInternal);
+                ReleaseAudioObjectInternal(audioObjectInternal);
                 return null;
             }
 
@@ -468,10 +465,7 @@ namespace Carbon.Audio.Unity
             var registered = mWwiseInterface.RegisterGameObject(gameObject, gameObjectName);
             if (registered == false)
             {
-                mAllAudioObjects.Remove(audioObjectInternal.ID);
-                mSpawnPoolManager.Despawn(audioObjectInternal.Transform.Parent);
-                audioObjectInternal.Reset();
-                mAudioObjectInternalPool.Despawn(audioObjectInternal);
+                ReleaseAudioObjectInternal(audioObjectInternal);
                 return null;
             }
 
