@@ -26,8 +26,9 @@ public static class AkSoundEngine
     private static readonly Dictionary<ulong, string> sObjects = new Dictionary<ulong, string>();
     private static readonly Dictionary<uint, Dictionary<uint, float>> sBanks = new Dictionary<uint, Dictionary<uint, float>>();
     private static readonly List<PlayingEvent> sPlaying = new List<PlayingEvent>();
-    private static readonly Dictionary<(ulong, uint), float> sRtpcs = new Dictionary<(ulong, uint), float>();   // object 0 = global
-    private static readonly Dictionary<(ulong, uint), (float From, float Start, float Duration)> sRtpcRamps = new Dictionary<(ulong, uint), (float, float, float)>();
+    // object 0 = global; a value set with a change duration moves linearly From the one it had To the new one.
+    private static readonly Dictionary<(ulong, uint), (float From, float To, float Start, float Duration)> sRtpcs =
+        new Dictionary<(ulong, uint), (float, float, float, float)>();
     private static readonly Dictionary<(ulong, uint), uint> sSwitches = new Dictionary<(ulong, uint), uint>();
     private static readonly Dictionary<ulong, (Vector3, Vector3, Vector3)> sPositions = new Dictionary<ulong, (Vector3, Vector3, Vector3)>();
     private static uint sNextPlayingID = 1;
@@ -148,14 +149,10 @@ public static class AkSoundEngine
 
     public static AKRESULT SetRTPCValue(uint in_rtpcID, float in_value, GameObject in_gameObjectID) => SetRTPCValue(in_rtpcID, in_value, in_gameObjectID, 0);
 
-    // Over in_uValueChangeDuration ms the value moves linearly from the one it had to the new one.
     public static AKRESULT SetRTPCValue(uint in_rtpcID, float in_value, GameObject in_gameObjectID, int in_uValueChangeDuration)
     {
-        void Set((ulong, uint) key)
-        {
-            sRtpcRamps[key] = (TryGetRtpc(key, out float current) ? current : in_value, Time.time, in_uValueChangeDuration / 1000f);
-            sRtpcs[key] = in_value;
-        }
+        void Set((ulong, uint) key) =>
+            sRtpcs[key] = (TryGetRtpc(key, out float current) ? current : in_value, in_value, Time.time, in_uValueChangeDuration / 1000f);
         return in_gameObjectID is null ? Store(() => Set((0, in_rtpcID))) : OnRegistered(in_gameObjectID, id => Set((id, in_rtpcID)));
     }
 
@@ -217,7 +214,6 @@ public static class AkSoundEngine
         sBanks.Clear();
         sPlaying.Clear();
         sRtpcs.Clear();
-        sRtpcRamps.Clear();
         sSwitches.Clear();
         sPositions.Clear();
         sNextPlayingID = 1;
@@ -226,15 +222,9 @@ public static class AkSoundEngine
 
     private static bool TryGetRtpc((ulong, uint) key, out float value)
     {
-        if (!sRtpcs.TryGetValue(key, out value))
-        {
-            return false;
-        }
-        if (sRtpcRamps.TryGetValue(key, out var ramp) && Time.time < ramp.Start + ramp.Duration)
-        {
-            value = ramp.From + (value - ramp.From) * (Time.time - ramp.Start) / ramp.Duration;
-        }
-        return true;
+        bool found = sRtpcs.TryGetValue(key, out var rtpc);
+        value = Time.time < rtpc.Start + rtpc.Duration ? rtpc.From + (rtpc.To - rtpc.From) * (Time.time - rtpc.Start) / rtpc.Duration : rtpc.To;
+        return found;
     }
 
     private static PlayingEvent Find(uint playingID) => sPlaying.Find(p => p.PlayingID == playingID);
