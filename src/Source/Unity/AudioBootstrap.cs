@@ -23,7 +23,7 @@ namespace Carbon.Audio.Unity
             ServiceFacade.Register(new WwiseInterface());
             ServiceFacade.Register<IAudioDatabaseKeyValuesReader>(new AudioDatabaseKeyValuesReader());
             ServiceFacade.Register<IAudioDatabaseReader<AudioEventProperties>>(
-                new AudioDatabaseReader<AudioEventProperties>(properties => properties.ID, properties => properties.Deference));
+                new AudioDatabaseReader<AudioEventProperties>(properties => properties.ID, properties => properties.Tags));
             ServiceFacade.Register<IAudioDatabaseReader<AudioEventCategory>>(new AudioDatabaseReader<AudioEventCategory>(category => category.ID));
             ServiceFacade.Register<IAudioDatabaseReader<SpeechEventProperties>>(new AudioDatabaseReader<SpeechEventProperties>(properties => properties.ID));
             ServiceFacade.Register<IAudioDatabaseReader<SpeechLineSet>>(new AudioDatabaseReader<SpeechLineSet>(lineSet => lineSet.FileID));

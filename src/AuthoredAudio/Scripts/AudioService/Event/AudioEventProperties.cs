@@ -7,8 +7,8 @@ namespace Carbon.Audio.Unity
         public WwiseShortID ID { get; private set; }
 
         // The tags these properties hold.
-        public AudioTagCollection Deference { get; private set; } = new AudioTagCollection();
+        public AudioTagCollection Tags { get; private set; } = new AudioTagCollection();
 
-        public AudioTag this[WwiseShortID tagKey] => Deference[tagKey];
+        public AudioTag this[WwiseShortID tagKey] => Tags[tagKey];
     }
 }

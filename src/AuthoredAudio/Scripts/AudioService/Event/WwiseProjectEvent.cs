@@ -8,6 +8,6 @@ namespace Carbon.Audio.Unity
         public WwiseShortID ID { get; private set; }
         public WwiseShortID CategoryID { get; private set; }
         public string Bank { get; private set; }
-        public AudioTagCollection Deference { get; private set; } = new AudioTagCollection();
+        public AudioTagCollection Tags { get; private set; } = new AudioTagCollection();
     }
 }

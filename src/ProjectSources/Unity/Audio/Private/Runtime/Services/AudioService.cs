@@ -695,7 +695,7 @@ namespace Carbon.Audio.Unity
 
             if (mAudioEventProperties.TryFind(request.Event, out var projectEvent))
             {
-                audioTags = projectEvent.Deference.ToList(audioTags);
+                audioTags = projectEvent.Tags.ToList(audioTags);
             }
 
             var audioEventRequestResponse = new AudioEventRequestResponse();
@@ -1018,7 +1018,7 @@ namespace Carbon.Audio.Unity
         private bool OverridesCategoryLimit(WwiseProjectEvent projectEvent)
         {
             var tagKeyLimitEvents = mKeyValues.OverrideLimitTagKey;
-            return projectEvent.Deference.HasKey(tagKeyLimitEvents);
+            return projectEvent.Tags.HasKey(tagKeyLimitEvents);
         }
 
         /// <summary>
