@@ -557,7 +557,7 @@ namespace Carbon.Audio.Unity
             Application.lowMemory -= OnLowMemory;
 #endif
             mWwiseInterface.UnregisterAkCallbackManagerEvent();
-            mAudioSettings.MuteMusicEventID.ActionIfChanged -= OnOptionVolumeChanged;
+            mAudioSettings.VolumeOptions.ActionIfChanged -= OnOptionVolumeChanged;
             mAudioSettings.MasterAudioVolume.ActionIfChanged -= OnOptionMasterVolumeChanged;
             mAudioSettings.VolumeSfx.ActionIfChanged -= OnOptionSfxVolumeChanged;
             mAudioSettings.VolumeMusic.ActionIfChanged -= OnOptionMusicVolumeChanged;
@@ -1676,7 +1676,7 @@ namespace Carbon.Audio.Unity
             mOptionsVolumeSfx.ActionIfChanged += OnOptionSfxVolumeChanged;
             mOptionsVolumeMusic.ActionIfChanged += OnOptionMusicVolumeChanged;
             mOptionsVolumeSpeech.ActionIfChanged += OnOptionSpeechVolumeChanged;
-            mAudioSettings.MuteMusicEventID.ActionIfChanged += OnOptionVolumeChanged;
+            mAudioSettings.VolumeOptions.ActionIfChanged += OnOptionVolumeChanged;
 
             // We always need to reload our key-values db since Subscenes can load / unload at runtime.
             if (ServiceFacade.TryGet(out IBuildMonitorService buildMonitorService) == false)

@@ -13,7 +13,7 @@ namespace Carbon.Audio.Unity
         public readonly ConfigFloatVar VolumeSpeech = new ConfigFloatVar("Volume_Speech", 1f);
 
         // Raised with whichever volume option changed.
-        public readonly ConfigFloatVarGroup MuteMusicEventID;
+        public readonly ConfigFloatVarGroup VolumeOptions;
 
         public WwiseShortID VolumeMasterEventID = new WwiseShortID("Volume_Master");
         public WwiseShortID VolumeSfxEventID = new WwiseShortID("Volume_SFX");
@@ -40,7 +40,7 @@ namespace Carbon.Audio.Unity
 
         public AudioServiceSettings()
         {
-            MuteMusicEventID = new ConfigFloatVarGroup(MasterAudioVolume, VolumeSfx, VolumeMusic, VolumeSpeech);
+            VolumeOptions = new ConfigFloatVarGroup(MasterAudioVolume, VolumeSfx, VolumeMusic, VolumeSpeech);
         }
     }
 }
