@@ -593,11 +593,11 @@ public class SpeechService
     // that tries to approximate that behavior.
     if (mSpeechEventTracker.PlayingObjects.TryGetValue(speechObject.Key, out var playingRequest)) {
       if (playingRequest.SpeechObject.Key == queuedRequest.SpeechObject.Key &&
-          playingRequest.HasRetrasmission &&
+          playingRequest.HasRetransmission &&
           playingRequest.Properties.EventID.ID !=
           queuedRequest.Properties.EventID.ID &&
           playingRequest.Properties.Priority <= queuedRequest.Properties.Priority) {
-        playingRequest.HasRetrasmission = false;
+        playingRequest.HasRetransmission = false;
       }
 
       if (playingRequest.CanBeInterrupt(queuedRequest)) {
@@ -616,7 +616,7 @@ public class SpeechService
         playingRequest.End > queuedRequest.Start
     ) {
       queuedRequest.PlayFlags = PlayFlags.Interrupt;
-      queuedRequest.HasRetrasmission = true;
+      queuedRequest.HasRetransmission = true;
     }
     
     mQueuedRequests.InsertBinary(queuedRequest);

@@ -15,7 +15,7 @@ namespace Carbon.Audio.Unity {
         public SpeechLineSet LineSet { get; private set; }
         public PlayFlags PlayFlags { get; set; }
         public bool StopFromNextUpdate { get; set; }
-        public bool HasRetrasmission { get; set; }
+        public bool HasRetransmission { get; set; }
         public long Start { get; set; }
         public long End { get; set; }
 
@@ -61,7 +61,7 @@ namespace Carbon.Audio.Unity {
             LineSet			= null;
             PlayFlags		= PlayFlags.None;
             StopFromNextUpdate	= false;
-            HasRetrasmission	= false;
+            HasRetransmission	= false;
             Start			= 0L;
             End				= 0L;
         }

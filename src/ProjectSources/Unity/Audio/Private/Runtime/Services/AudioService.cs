@@ -39,7 +39,7 @@ namespace Carbon.Audio.Unity
         private const int kInitialNumAudioEvents                    = 1024;
         private const int kInitialNumAudioEventsPerObject           = 64;
         private const int kInitialNumUnregisteringAudioObjects      = 64;
-        private const int kInitalTotalNumAudioObjects               = kInitialNumAudioObjects + kInitialNumUnregisteringAudioObjects;
+        private const int kInitialTotalNumAudioObjects              = kInitialNumAudioObjects + kInitialNumUnregisteringAudioObjects;
         private const int kInitialNumCategories                     = 16;
         private const int kMaxNumEventsToDequeuePerFrame            = 4;
         private const int kExpectedMaxCallbacks                     = 8;
@@ -60,7 +60,7 @@ namespace Carbon.Audio.Unity
         private ConfigFloatVar mOptionsVolumeMusic;
         private ConfigFloatVar mOptionsVolumeSfx;
         private ConfigFloatVar mOptionsVolumeSpeech;
-        private readonly GameObject ksGameObjectAtOrigin;
+        private readonly GameObject kGameObjectAtOrigin;
         private readonly GameObject kEmptyGameObjectPrefab;
         private readonly Carbon.Core.Events.EventHandler<ApplicationFocusChangedEvent> kFocusChangedDelegate;
         private WwiseShortID kMuteMusicEventID;
@@ -96,7 +96,7 @@ namespace Carbon.Audio.Unity
         public AudioService()
         {
             kFocusChangedDelegate = OnApplicationFocusChanged;
-            ksGameObjectAtOrigin = new GameObject("Audio Origin");
+            kGameObjectAtOrigin = new GameObject("Audio Origin");
             kEmptyGameObjectPrefab = new GameObject("Empty Audio Object");
         }
 
@@ -571,7 +571,7 @@ namespace Carbon.Audio.Unity
             mSpawnPoolManager.Despawn(mDefaultListenerGameObject.transform.parent);
             mSpawnPoolManager.Despawn(mDefaultListenerGameObject);
 
-            UnityEngine.Object.DestroyImmediate(ksGameObjectAtOrigin);
+            UnityEngine.Object.DestroyImmediate(kGameObjectAtOrigin);
             UnityEngine.Object.DestroyImmediate(kEmptyGameObjectPrefab);
             UnityEngine.Object.DestroyImmediate(mDefaultListenerGameObject);
         }
@@ -1567,17 +1567,17 @@ namespace Carbon.Audio.Unity
 
             mAudioObjectInternalPool.Init(() => new AudioObjectInternal(this), 0, kInitialNumAudioObjects);
             mRegisteredAudioObjects.EnsureCapacity(kInitialNumAudioObjects);
-            mAllAudioObjects.EnsureCapacity(kInitalTotalNumAudioObjects);
+            mAllAudioObjects.EnsureCapacity(kInitialTotalNumAudioObjects);
             mAudioObjectHasRequestedEvents.EnsureCapacity(kInitialNumAudioObjects);
 
             mUnregisteringAudioObjects.EnsureCapacity(kInitialNumUnregisteringAudioObjects);
-            mAllAudioObjectInterfaces.EnsureCapacity(kInitalTotalNumAudioObjects);
+            mAllAudioObjectInterfaces.EnsureCapacity(kInitialTotalNumAudioObjects);
             mAudioObjectForPlayingID.EnsureCapacity(kInitialNumAudioEvents);
             mUnregisteredAudioObjectIDs.EnsureCapacity(kInitialNumUnregisteringAudioObjects);
             mEventsRequestedThisFrame.EnsureCapacity(kInitialNumAudioObjects * kInitialNumAudioEventsPerObject);
             mQueuedEventRequests.EnsureCapacity(kInitialNumAudioEvents);
             mActiveEventRequests.EnsureCapacity(kInitialNumAudioEvents);
-            mAllAudioObjects.EnsureCapacity(kInitalTotalNumAudioObjects);
+            mAllAudioObjects.EnsureCapacity(kInitialTotalNumAudioObjects);
 
             // Create scene to despawn in use audio objects there instead of the persistant scene
             mPoolScene = PoolSceneDescriptors.kPersistentAudioObjectPool;
@@ -1589,7 +1589,7 @@ namespace Carbon.Audio.Unity
                 // Create a global false audio object.
                 var wwiseObject = mSpawnPoolManager.Spawn(kEmptyGameObjectPrefab).gameObject;
                 wwiseObject.name = kAudioObjectGlobalName;
-                wwiseObject.transform.SetParent(ksGameObjectAtOrigin.transform, false);
+                wwiseObject.transform.SetParent(kGameObjectAtOrigin.transform, false);
                 var parentTransform = mSpawnPoolManager.Spawn(kEmptyGameObjectPrefab).gameObject.transform;
                 parentTransform.gameObject.name = kAudioObjectGlobalName;
                 wwiseObject.AddComponent<global::AkAudioListener>();
@@ -1602,7 +1602,7 @@ namespace Carbon.Audio.Unity
                 // Create a 2D false audio object.
                 var wwiseObject = mSpawnPoolManager.Spawn(kEmptyGameObjectPrefab).gameObject;
                 wwiseObject.name = kAudioObject2DName;
-                wwiseObject.transform.SetParent(ksGameObjectAtOrigin.transform, false);
+                wwiseObject.transform.SetParent(kGameObjectAtOrigin.transform, false);
                 AudioObject2D                   = wwiseObject.AddComponent<AudioObjectUnity>();
                 var parentTransform = mSpawnPoolManager.Spawn(kEmptyGameObjectPrefab).gameObject.transform;
                 parentTransform.gameObject.name = kAudioObject2DName;
@@ -1615,7 +1615,7 @@ namespace Carbon.Audio.Unity
                 var wwiseObject = mSpawnPoolManager.Spawn(kEmptyGameObjectPrefab).gameObject;
                 wwiseObject.SetActive(true);
                 wwiseObject.name = kAudioObjectNISName;
-                wwiseObject.transform.SetParent(ksGameObjectAtOrigin.transform, false);
+                wwiseObject.transform.SetParent(kGameObjectAtOrigin.transform, false);
                 AudioObjectNIS                  = wwiseObject.AddComponent<AudioObjectUnity>();
                 var parentTransform = mSpawnPoolManager.Spawn(kEmptyGameObjectPrefab).gameObject.transform;
                 parentTransform.gameObject.name = kAudioObjectNISName;
@@ -1628,7 +1628,7 @@ namespace Carbon.Audio.Unity
                 var wwiseObject = mSpawnPoolManager.Spawn(kEmptyGameObjectPrefab).gameObject;
                 wwiseObject.SetActive(true);
                 wwiseObject.name = kAudioObjectMusicName;
-                wwiseObject.transform.SetParent(ksGameObjectAtOrigin.transform, false);
+                wwiseObject.transform.SetParent(kGameObjectAtOrigin.transform, false);
                 AudioObjectMusic               = wwiseObject.AddComponent<AudioObjectUnity>();
                 var parentTransform = mSpawnPoolManager.Spawn(kEmptyGameObjectPrefab).gameObject.transform;
                 parentTransform.gameObject.name = kAudioObjectMusicName;
