@@ -195,7 +195,7 @@ public class SpeechService
 
       // We have a last played time and it wasn't long enough ago that we should always let the line play.
       // Instead use the view probability to determine whether it should play.
-      int randomResult = UnityEngine.Random.Range(0, 100);
+      int randomResult = UnityEngine.Random.Range(kMinProbability, kMaxProbability);
       if (randomResult >= properties.Probability)
         return SpeechService.SpeechRequestResult.DeniedChance;
     } else {

@@ -298,7 +298,7 @@ namespace Carbon.Audio.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SetGlobalRtpc(WwiseShortID rtpcID, float rtpcValue)
         {
-            mWwiseInterface.SetRtpc(rtpcID, rtpcValue, 0);
+            mWwiseInterface.SetRtpc(rtpcID, rtpcValue, Durations.ZeroFade);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -1391,7 +1391,7 @@ namespace Carbon.Audio.Unity
         {
             var linearVolumeLevel = mOptionsVolumeMaster.Value;
             var dbVolumeLevel = AudioExtensions.DbFromLinearVolumeLevel(linearVolumeLevel);
-            mWwiseInterface.SetRtpc(mAudioSettings.VolumeMasterEventID, dbVolumeLevel, 0);
+            mWwiseInterface.SetRtpc(mAudioSettings.VolumeMasterEventID, dbVolumeLevel, Durations.ZeroFade);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -1399,7 +1399,7 @@ namespace Carbon.Audio.Unity
         {
             var linearVolumeLevel = mOptionsVolumeSfx.Value;
             var dbVolumeLevel = AudioExtensions.DbFromLinearVolumeLevel(linearVolumeLevel);
-            mWwiseInterface.SetRtpc(mAudioSettings.VolumeSfxEventID, dbVolumeLevel, 0);
+            mWwiseInterface.SetRtpc(mAudioSettings.VolumeSfxEventID, dbVolumeLevel, Durations.ZeroFade);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -1407,7 +1407,7 @@ namespace Carbon.Audio.Unity
         {
             var linearVolumeLevel = mOptionsVolumeMusic.Value;
             var dbVolumeLevel = AudioExtensions.DbFromLinearVolumeLevel(linearVolumeLevel);
-            mWwiseInterface.SetRtpc(mAudioSettings.VolumeMusicEventID, dbVolumeLevel, 0);
+            mWwiseInterface.SetRtpc(mAudioSettings.VolumeMusicEventID, dbVolumeLevel, Durations.ZeroFade);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -1415,7 +1415,7 @@ namespace Carbon.Audio.Unity
         {
             var linearVolumeLevel = mOptionsVolumeSpeech.Value;
             var dbVolumeLevel = AudioExtensions.DbFromLinearVolumeLevel(linearVolumeLevel);
-            mWwiseInterface.SetRtpc(mAudioSettings.VolumeSpeechEventID, dbVolumeLevel, 0);
+            mWwiseInterface.SetRtpc(mAudioSettings.VolumeSpeechEventID, dbVolumeLevel, Durations.ZeroFade);
         }
 
         [System.Diagnostics.Conditional("DEBUG")]
@@ -1641,7 +1641,7 @@ namespace Carbon.Audio.Unity
                 mDefaultListenerGameObject.name = kDefaultListenerName;
                 SceneManager.MoveGameObjectToScene(mDefaultListenerGameObject, SceneManager.GetSceneByName(mPoolScene));
                 var parentTransform = mSpawnPoolManager.Spawn(kEmptyGameObjectPrefab).gameObject.transform;
-                parentTransform.name = "Default Listener";
+                parentTransform.name = kDefaultListenerName;
                 var audioListenerUnity   = mDefaultListenerGameObject.AddComponent<global::AkAudioListener>();
                 var audioObjectUnity     = mDefaultListenerGameObject.AddComponent<AudioObjectUnity>();
                 mDefaultListenerGameObject.transform.SetParent(parentTransform, false);
