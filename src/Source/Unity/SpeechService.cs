@@ -166,9 +166,8 @@ public class SpeechService
     if ((mSpeechEventTracker.PlayingObjects.Count + mQueuedRequests.Count < mAudioServiceSettings.MaxAvailableLines || nextLineInSequenceContinuation) &&
       (wouldNormallyDeny == false)) 
     {
-      var overrideResult = EvaluateCooldownAndProbabilityCheck(speechObject, properties, nextLineInSequenceContinuation);
-      requestResult = overrideResult;
-      return overrideResult == SpeechService.SpeechRequestResult.Success;
+      requestResult = EvaluateCooldownAndProbabilityCheck(speechObject, properties, nextLineInSequenceContinuation);
+      return requestResult == SpeechService.SpeechRequestResult.Success;
     }
     else if (!higherPriorityOrNewRequest) {
       requestResult = SpeechService.SpeechRequestResult.DeniedHigherPriorityPlaying;

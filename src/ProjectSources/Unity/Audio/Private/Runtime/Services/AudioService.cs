@@ -377,8 +377,7 @@ namespace Carbon.Audio.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         public AudioEventCategoryInfo QueryCategoryInfo(WwiseShortID categoryID)
         {
-            var info = mCategoryTracker.GetCategoryInfo(categoryID);
-            return info;
+            return mCategoryTracker.GetCategoryInfo(categoryID);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -488,7 +487,6 @@ namespace Carbon.Audio.Unity
         {
             var audioObjFlaggedForDespawn = !mUnregisteredAudioObjectIDs.AppendOnce(audioObject.ID);
             AssertAndThrow.If(audioObjFlaggedForDespawn, $"Audio Object already flagged for despawn! ({audioObject.Name})");
-            return;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -518,10 +516,9 @@ namespace Carbon.Audio.Unity
 
             PostEventsRequestedThisFrame();
 
-            var unregisteredIDs = mUnregisteredAudioObjectIDs;
-            for (var i = 0; i < unregisteredIDs.Count; ++i)
+            for (var i = 0; i < mUnregisteredAudioObjectIDs.Count; ++i)
             {
-                var audioObjectID = unregisteredIDs[i];
+                var audioObjectID = mUnregisteredAudioObjectIDs[i];
                 var existInRegistered = mRegisteredAudioObjects.Remove(audioObjectID, out var audioObjectInternal);
                 if (existInRegistered)
                 {
@@ -628,10 +625,8 @@ namespace Carbon.Audio.Unity
             // First look into registered audio objects.
             if (mAudioObjectForPlayingID.TryGetValue(playingID, out var audioObjectInternal))
             {
-                {
-                    audioObject = audioObjectInternal;
-                    return true;
-                }
+                audioObject = audioObjectInternal;
+                return true;
             }
 
             audioObject = null;
@@ -644,10 +639,8 @@ namespace Carbon.Audio.Unity
             // First look into registered audio objects.
             if (mAudioObjectForPlayingID.TryGetValue(playingID, out var audioObjectInternal))
             {
-                {
-                    audioObject = audioObjectInternal;
-                    return true;
-                }
+                audioObject = audioObjectInternal;
+                return true;
             }
 
             const string msg = "Could not find audio object for playing id";
@@ -766,7 +759,7 @@ namespace Carbon.Audio.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         private bool TryKillPlayingID(WwiseShortID playingID)
         {
-            AssertAndThrow.If(mAudioObjectForPlayingID.TryGetValue(playingID,      out var audioObjectInternal) == false);
+            AssertAndThrow.If(mAudioObjectForPlayingID.TryGetValue(playingID, out _) == false);
             AssertAndThrow.If(mWwiseInterface.StopPlayingID(playingID, Durations.ZeroFade) != true);
             mAudioObjectForPlayingID.Remove(playingID);
             return true;
@@ -847,11 +840,10 @@ namespace Carbon.Audio.Unity
             var maxDequeueCount = mAudioSettings.MaxEventRequestsPerFrame;
             var requestCount = mEventsRequestedThisFrame.Count;
             var loopCount = Math.Min(requestCount, maxDequeueCount);
-            var requests = mEventsRequestedThisFrame;
             RuntimeLog.Detail(this, $"Handling {loopCount} requests this frame");
             for (var i = 0; i < loopCount; ++i)
             {
-                var request = requests[i];
+                var request = mEventsRequestedThisFrame[i];
                 HandleRequestedEvent(request);
             }
 
@@ -861,7 +853,6 @@ namespace Carbon.Audio.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void UpdateQueuedRequests()
         {
-            const int maxQueuedEventDequeues = kMaxNumEventsToDequeuePerFrame;
             var queuedEvents                 = mQueuedEventRequests;
             var eventsStillQueued            = mEventsStillQueued;
             eventsStillQueued.Clear();
@@ -869,7 +860,7 @@ namespace Carbon.Audio.Unity
 
             mEventsToDequeueThisFrame.Clear();
 
-            var numQueuedOperations = Math.Min(maxQueuedEventDequeues, queuedEvents.Count);
+            var numQueuedOperations = Math.Min(kMaxNumEventsToDequeuePerFrame, queuedEvents.Count);
             while (numQueuedOperations > 0)
             {
                 var request = queuedEvents[0];
@@ -891,7 +882,7 @@ namespace Carbon.Audio.Unity
                 var shouldRetry = response == AudioEventRequestResult.KillOldestPlayingID;
                 shouldRetry |= response == AudioEventRequestResult.SiblingExists;
                 shouldRetry |= response == AudioEventRequestResult.TooManyEventsInCategory;
-                shouldRetry &= numQueuedOperations <= maxQueuedEventDequeues;
+                shouldRetry &= numQueuedOperations <= kMaxNumEventsToDequeuePerFrame;
                 shouldRetry &= mWwiseInterface.CanPostQueuedRequests(request.AudioObject.ID);
                 if (shouldRetry)
                 {
@@ -913,10 +904,9 @@ namespace Carbon.Audio.Unity
 
             // Handle this in a second loop so that we can make use of the fact
             // that we know by then which event requests were actually invalid.
-            var requestsToRepost = mEventsToDequeueThisFrame;
-            for (var i = 0; i < requestsToRepost.Count; ++i)
+            for (var i = 0; i < mEventsToDequeueThisFrame.Count; ++i)
             {
-                var request = requestsToRepost[i];
+                var request = mEventsToDequeueThisFrame[i];
                 PostValidatedAudioEventRequest(request);
             }
 
@@ -1003,9 +993,7 @@ namespace Carbon.Audio.Unity
             var position = new AkSoundPosition(request.AudioObject.WwiseComponent.GameObject.GetPosition(), request.AudioObject.Forward);
             var playingID = mWwiseInterface.PostEvent(request.Event, request.AudioObject.WwiseComponent.GameObject, (int)LifetimeType.Destroyable, position, request.ExternalSourceFileId);
             request.PlayingID = playingID;
-            var categoryTracker = mCategoryTracker;
-            var categoryID = request.CategoryID;
-            categoryTracker.AddPlayingID(playingID, categoryID);
+            mCategoryTracker.AddPlayingID(playingID, request.CategoryID);
             AssertAndThrow.If(mAudioObjectForPlayingID.TryGetValue(playingID, out var requestAudioObject),
                 $"Couldn't find playing id in our references. ({playingID} - '{requestAudioObject}')");
             mAudioObjectForPlayingID.Add(playingID, request.AudioObject);
@@ -1151,10 +1139,8 @@ namespace Carbon.Audio.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         private bool TryAssignCategory(AudioEventRequest request)
         {
-            var eventPropertiesQuery = mAudioEventPropertiesQuery;
-            eventPropertiesQuery.Clear();
-            var eventID = request.Event;
-            var projectEvent = ProjectData.Events.Find(eventID);
+            mAudioEventPropertiesQuery.Clear();
+            var projectEvent = ProjectData.Events.Find(request.Event);
             if (projectEvent == null)
             {
                 RuntimeLog.Warning($"Event '{request.Event}' does not exist in Project Events.");
@@ -1193,8 +1179,7 @@ namespace Carbon.Audio.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         private GameObject GetProxyObject(IAudioObject audioObject)
         {
-            var proxyObject = GetInternalObject(audioObject).Transform.Parent.gameObject;
-            return proxyObject;
+            return GetInternalObject(audioObject).Transform.Parent.gameObject;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -1256,7 +1241,7 @@ namespace Carbon.Audio.Unity
             var wasPositionRequested = (audioObjectInternal.LastRequestedPositionFrame == mFrameNumber);
             if (wasPositionRequested || followsParent)
             {
-                var currentPosition = (Vector3)wwiseObject.GameObject.GetPosition();
+                var currentPosition = wwiseObject.GameObject.GetPosition();
                 var position = followsParent ? audioObjectInternal.Parent.TransformPoint(audioObjectInternal.Position) : audioObjectInternal.Position;
                 if (currentPosition != position)
                 {
@@ -1642,8 +1627,8 @@ namespace Carbon.Audio.Unity
                 SceneManager.MoveGameObjectToScene(mDefaultListenerGameObject, SceneManager.GetSceneByName(mPoolScene));
                 var parentTransform = mSpawnPoolManager.Spawn(kEmptyGameObjectPrefab).gameObject.transform;
                 parentTransform.name = kDefaultListenerName;
-                var audioListenerUnity   = mDefaultListenerGameObject.AddComponent<global::AkAudioListener>();
-                var audioObjectUnity     = mDefaultListenerGameObject.AddComponent<AudioObjectUnity>();
+                mDefaultListenerGameObject.AddComponent<global::AkAudioListener>();
+                mDefaultListenerGameObject.AddComponent<AudioObjectUnity>();
                 mDefaultListenerGameObject.transform.SetParent(parentTransform, false);
             }
 
@@ -1653,8 +1638,7 @@ namespace Carbon.Audio.Unity
                 gameObject.name = kAudioObjectAtListenerName;
                 var parentTransform = mSpawnPoolManager.Spawn(kEmptyGameObjectPrefab).gameObject.transform;
                 parentTransform.gameObject.name = kAudioObjectAtListenerName;
-                var wwiseAudioObject = gameObject.AddComponent<AudioObjectUnity>();
-                AudioObjectAtListener = wwiseAudioObject;
+                AudioObjectAtListener = gameObject.AddComponent<AudioObjectUnity>();
                 gameObject.transform.SetParent(parentTransform, false);
             }
 
@@ -1685,8 +1669,7 @@ namespace Carbon.Audio.Unity
             }
             else
             {
-                var self = this;
-                buildMonitorService.BatchOnBuildCompleted += () => { self.LoadKeyValues(); };
+                buildMonitorService.BatchOnBuildCompleted += LoadKeyValues;
             }
 
             mEventSystem.Subscribe(kFocusChangedDelegate);
